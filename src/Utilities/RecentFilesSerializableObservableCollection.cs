@@ -1,0 +1,13 @@
+using System;
+
+namespace TValueApp.Desktop.Utilities
+{
+    /// <summary>
+    /// Gives the generic collection a concrete type, so it can be used as a setting type.
+    /// </summary>
+    [Serializable]
+    public class RecentFilesSerializableObservableCollection :
+       SolmeVan.TValue6Engine.SerializableObservableCollection<RecentFileInfo>
+    {
+    }
+}

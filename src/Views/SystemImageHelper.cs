@@ -1,0 +1,25 @@
+using System.Drawing;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace TValueApp.Desktop.Views
+{
+    public static class SystemImageHelper
+    {
+        /// <summary>
+        /// Extension that wraps a System.Drawing icon's handle as a WPF bitmap at the icon's own
+        /// size.
+        /// </summary>
+        public static ImageSource ToImageSource(this Icon icon)
+        {
+            ImageSource imageSource =
+              Imaging.CreateBitmapSourceFromHIcon(
+                icon.Handle,
+                Int32Rect.Empty,
+                BitmapSizeOptions.FromEmptyOptions());
+            return imageSource;
+        }
+    }
+}
