@@ -36,8 +36,10 @@ namespace EllaLinSoftware.TValue6Engine
 
     public class ComputeSettings : WorkspaceObject
     {
-        internal ComputeSettings(Workspace workspace) : base(workspace)
+        /// <summary>A document's settings start as a copy of the workspace defaults; document null makes the defaults.</summary>
+        internal ComputeSettings(Workspace workspace, TValueDocument document) : base(workspace)
         {
+            throw new NotImplementedException();
         }
 
         public TVComputeMethod ComputeMethod { get; set; }
