@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using EllaLinSoftware.TValue6Engine.Reports.Amortization;
 using EllaLinSoftware.TValue6Engine.Settings;
 
@@ -11,9 +13,25 @@ namespace EllaLinSoftware.TValue6Engine
     /// </summary>
     public class TValueDocument : IDisposable
     {
+        private static int lastHandle;
+
         internal TValueDocument(Workspace workspace)
         {
-            throw new NotImplementedException();
+            Workspace = workspace;
+            CashFlowSettings = new CashFlowSettings(workspace, this);
+            ComputeSettings = new ComputeSettings(workspace, this);
+            CashFlowMatrix = new CashFlowMatrix(this);
+            UndoRedoManager = new UndoRedoManager(this);
+            AmortizationSchedule = new AmortizationSchedule(this);
+            PrintSettings = new PrintSettings(this);
+            AmortizationReport = new AmortizationReport(this);
+
+            // A new document is named by its handle, so two new documents saved to the temp
+            // folder one after the other do not overwrite each other.
+            CfmHandle = Interlocked.Increment(ref lastHandle);
+            DirectoryName = "";
+            FileName = "Untitled" + CfmHandle;
+            FileExtension = "TV6";
         }
 
         internal Workspace Workspace { get; private set; }
@@ -43,33 +61,76 @@ namespace EllaLinSoftware.TValue6Engine
         /// <summary>Solves the unknown amounts and builds the schedule.</summary>
         public void Calculate()
         {
-            throw new NotImplementedException();
+            Calculation.Run(this);
         }
 
+        /// <summary>Writes the document to FullPath in the format FileExtension names.</summary>
         public void Save()
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(DirectoryName))
+                throw new InvalidOperationException("The document has no folder yet. Choose where to save it with Save As. [E 2101]");
+            Write(FullPath, FileExtension);
         }
 
+        /// <summary>Writes the document to this path in the format its extension names; the document then is that file.</summary>
         public void Save(string fullPath)
         {
-            throw new NotImplementedException();
+            string format = DocumentFile.FormatOf(fullPath);
+            Write(fullPath, format);
+            SetPath(fullPath);
         }
 
+        /// <summary>Loads a TV6, TV5 or TV4 file into this document, which then is that file.</summary>
         public void Load(string fullPath)
         {
-            throw new NotImplementedException();
+            LoadWarning = null;
+            DocumentFile.Read(this, fullPath);
+            SetPath(fullPath);
+            if (FileExtension == "TV4")
+                LoadWarning = "This is a TValue 4 file, which can be opened but not saved. Save it as a TValue 6 or TValue 5 file to keep your changes.";
+
+            // The schedule is built again from what was read.
+            AmortizationSchedule.Rows = new List<AmortizationScheduleRow>();
+            CashFlowMatrix.IsRoundingMessageRequired = false;
+            CashFlowMatrix.IsDirty = true;
+            UndoRedoManager.Clear();
+            IsDirty = false;
         }
 
         /// <summary>False, with the reason, when the document cannot be written to this path's format.</summary>
         public bool CanSave(string fullPath, out string errorMessage)
         {
-            throw new NotImplementedException();
+            errorMessage = DocumentFile.Refusal(this, DocumentFile.FormatOf(fullPath));
+            if (errorMessage == null)
+            {
+                errorMessage = string.Empty;
+                return true;
+            }
+            return false;
         }
 
+        /// <summary>Takes the document out of the workspace.</summary>
         public void Dispose()
         {
-            throw new NotImplementedException();
+            if (Workspace != null)
+                Workspace.Documents.Remove(this);
+        }
+
+        private void Write(string path, string format)
+        {
+            string refusal = DocumentFile.Refusal(this, format);
+            if (refusal != null)
+                throw new InvalidOperationException(refusal);
+            DocumentFile.Write(this, path, format);
+            IsDirty = false;
+        }
+
+        private void SetPath(string fullPath)
+        {
+            string path = Path.GetFullPath(fullPath);
+            DirectoryName = Path.GetDirectoryName(path);
+            FileName = Path.GetFileNameWithoutExtension(path);
+            FileExtension = DocumentFile.FormatOf(path);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Xml.Linq;
+using EllaLinSoftware.TValue6Engine.Constants;
 using EllaLinSoftware.TValue6Engine.Enums;
 
 namespace EllaLinSoftware.TValue6Engine
@@ -6,6 +8,10 @@ namespace EllaLinSoftware.TValue6Engine
     /// <summary>
     /// A settings object whose defaults are kept as named tags in the workspace's TValue6.wks.
     /// </summary>
+    /// <remarks>
+    /// The tags are one store for the whole workspace, so any default object may delete any tag
+    /// (ResetOptions deletes the cash-flow tags through DefaultComputeSettings).
+    /// </remarks>
     public abstract class WorkspaceObject
     {
         internal WorkspaceObject(Workspace workspace)
@@ -18,19 +24,43 @@ namespace EllaLinSoftware.TValue6Engine
         /// <summary>The text of a tag, or null when there is none.</summary>
         public string GetString(string key)
         {
-            throw new NotImplementedException();
+            // The licence strings come from the licence alone, never from a line of the file.
+            if (Licence.IsLicenceKey(key))
+                return Licence.GetString(key);
+
+            string value;
+            return Workspace.Tags.TryGetValue(key, out value) ? value : null;
         }
 
         /// <summary>Removes a saved default, so that setting falls back to its factory value.</summary>
         public void DeleteWorkspaceObjectTag(string tag)
         {
-            throw new NotImplementedException();
+            if (Workspace.Tags.Remove(tag))
+                Workspace.ApplyTags();
         }
 
         /// <summary>Writes the tags to TValue6.wks, keeping the rest of the file as it stands.</summary>
         public void SaveWorkspaceSettings()
         {
-            throw new NotImplementedException();
+            Workspace.WriteFile(false);
+        }
+
+        internal void SetTag(string key, object value)
+        {
+            Workspace.Tags[key] = value.ToString();
+        }
+
+        internal bool GetTag(string key, bool factory)
+        {
+            bool value;
+            return bool.TryParse(GetString(key), out value) ? value : factory;
+        }
+
+        internal T GetTag<T>(string key, T factory) where T : struct
+        {
+            T value;
+            string text = GetString(key);
+            return text != null && Enum.TryParse(text, out value) && Enum.IsDefined(typeof(T), value) ? value : factory;
         }
     }
 
@@ -39,8 +69,15 @@ namespace EllaLinSoftware.TValue6Engine
         /// <summary>A document's settings start as a copy of the workspace defaults; document null makes the defaults.</summary>
         internal ComputeSettings(Workspace workspace, TValueDocument document) : base(workspace)
         {
-            throw new NotImplementedException();
+            Document = document;
+            if (document == null)
+                ApplyTags();
+            else
+                CopyFrom(workspace.DefaultComputeSettings);
         }
+
+        /// <summary>The document these settings belong to; null for the workspace defaults.</summary>
+        internal TValueDocument Document { get; private set; }
 
         public TVComputeMethod ComputeMethod { get; set; }
         public TVDateCountMethod DateCountMethod { get; set; }
@@ -53,10 +90,71 @@ namespace EllaLinSoftware.TValue6Engine
         /// <summary>Saves these settings as the workspace defaults.</summary>
         public void SaveSettingsAsDefault()
         {
-            throw new NotImplementedException();
+            ComputeSettings defaults = Workspace.DefaultComputeSettings;
+            if (defaults != this)
+                defaults.CopyFrom(this);
+
+            SetTag(ComputeSettingTags.ComputeMethod, ComputeMethod);
+            SetTag(ComputeSettingTags.DateCountMethod, DateCountMethod);
+            SetTag(ComputeSettingTags.YearLength, YearLength);
+            SetTag(ComputeSettingTags.CanadianYearBasis, CanadianYearBasis);
+            SetTag(ComputeSettingTags.CanadianOddDays, CanadianOddDays);
+            SetTag(ComputeSettingTags.IsWholeDollarOnly, IsWholeDollarOnly);
+            Workspace.WriteFile(false);
+        }
+
+        /// <summary>The saved defaults, or the factory values where none is saved.</summary>
+        internal void ApplyTags()
+        {
+            ComputeMethod = GetTag(ComputeSettingTags.ComputeMethod, TVComputeMethod.Normal);
+            DateCountMethod = GetTag(ComputeSettingTags.DateCountMethod, TVDateCountMethod.Normal);
+            YearLength = GetTag(ComputeSettingTags.YearLength, TVYearLength.Y365);
+            CanadianYearBasis = GetTag(ComputeSettingTags.CanadianYearBasis, TVCanadianYearBasis.CanadianSemiannualBasis);
+            CanadianOddDays = GetTag(ComputeSettingTags.CanadianOddDays, TVCanadianOddDays.OddDayStraight);
+            IsWholeDollarOnly = GetTag(ComputeSettingTags.IsWholeDollarOnly, false);
+        }
+
+        private void CopyFrom(ComputeSettings source)
+        {
+            ComputeMethod = source.ComputeMethod;
+            DateCountMethod = source.DateCountMethod;
+            YearLength = source.YearLength;
+            CanadianYearBasis = source.CanadianYearBasis;
+            CanadianOddDays = source.CanadianOddDays;
+            IsWholeDollarOnly = source.IsWholeDollarOnly;
+        }
+
+        /// <summary>The settings as the document file keeps them.</summary>
+        internal XElement ToXml()
+        {
+            return new XElement("ComputeSettings",
+                new XAttribute("ComputeMethod", ComputeMethod),
+                new XAttribute("DateCountMethod", DateCountMethod),
+                new XAttribute("YearLength", YearLength),
+                new XAttribute("CanadianYearBasis", CanadianYearBasis),
+                new XAttribute("CanadianOddDays", CanadianOddDays),
+                new XAttribute("IsWholeDollarOnly", IsWholeDollarOnly));
+        }
+
+        /// <summary>Takes the settings from a document file; an attribute that is missing leaves its setting as it is.</summary>
+        internal void FromXml(XElement e)
+        {
+            ComputeMethod = Read(e, "ComputeMethod", ComputeMethod);
+            DateCountMethod = Read(e, "DateCountMethod", DateCountMethod);
+            YearLength = Read(e, "YearLength", YearLength);
+            CanadianYearBasis = Read(e, "CanadianYearBasis", CanadianYearBasis);
+            CanadianOddDays = Read(e, "CanadianOddDays", CanadianOddDays);
+            IsWholeDollarOnly = (bool?)e.Attribute("IsWholeDollarOnly") ?? IsWholeDollarOnly;
+        }
+
+        internal static T Read<T>(XElement e, string name, T current) where T : struct
+        {
+            XAttribute attribute = e.Attribute(name);
+            return attribute == null ? current : (T)Enum.Parse(typeof(T), attribute.Value);
         }
     }
 
+    /// <summary>The report defaults. Only their tags are kept (ResetOptions deletes them).</summary>
     public class AmortizationScheduleSettings : WorkspaceObject
     {
         internal AmortizationScheduleSettings(Workspace workspace) : base(workspace)
