@@ -7,7 +7,6 @@ using System.Windows.Media.Animation;
 using TValueApp.Desktop.ViewModels.Ribbon;
 using TValueApp.Desktop.ViewModels;
 using TValueApp.Infrastructure;
-using TValueApp.Infrastructure.Base;
 using TValueApp.Desktop.Views.Ribbon.FileApplicationMenu;
 
 namespace TValueApp.Desktop
@@ -239,14 +238,14 @@ namespace TValueApp.Desktop
 
             if (control != null)
             {
-                LANNOVEXMessageBox.Show(control, errorMessages, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                TVSMessageBox.Show(control, errorMessages, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             else
             {
                 if (Application.Current.Windows.Count > 0 && Application.Current.Windows[0] != null)
                 {
                     // any open window: use that as owner
-                    LANNOVEXMessageBox.Show(Application.Current.Windows[0], errorMessages, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    TVSMessageBox.Show(Application.Current.Windows[0], errorMessages, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 else
                 {
@@ -259,7 +258,7 @@ namespace TValueApp.Desktop
                     win.ShowInTaskbar = false;
                     // no open windows: create one :-(
                     win.Show();
-                    var msgResult = LANNOVEXMessageBox.Show(win, errorMessages, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    var msgResult = TVSMessageBox.Show(win, errorMessages, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
                     if (msgResult == MessageBoxResult.OK)
                     {

@@ -40,6 +40,7 @@ namespace TValueApp.Desktop
         private void buttonHelp_Click(object sender, RoutedEventArgs e)
         {
             ProcessHelp();
+            System.Windows.Forms.Help.ShowHelp(null, "TValue.chm", System.Windows.Forms.HelpNavigator.TopicId, helpTopic);
             Close();
         }
         private void buttonOK_Click(object sender, RoutedEventArgs e)

@@ -7,7 +7,7 @@ namespace TValueApp.Desktop.Utilities
     /// </summary>
     [Serializable]
     public class RecentFilesSerializableObservableCollection :
-       SolmeVan.TValue6Engine.SerializableObservableCollection<RecentFileInfo>
+       EllaLinSoftware.TValue6Engine.SerializableObservableCollection<RecentFileInfo>
     {
     }
 }

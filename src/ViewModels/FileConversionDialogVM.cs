@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using TValueApp.Infrastructure;
-using SolmeVan.TValue6Engine;
+using EllaLinSoftware.TValue6Engine;
 
 namespace TValueApp.Desktop.ViewModels
 {

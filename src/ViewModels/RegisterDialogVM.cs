@@ -1,14 +1,11 @@
 using System;
 using System.Windows.Input;
-using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Commands;
-using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
 using TValueApp.Infrastructure;
 using System.Windows;
-using SolmeVan.TValue6Engine.Constants;
-using SolmeVan.TValue6Engine;
+using EllaLinSoftware.TValue6Engine.Constants;
+using EllaLinSoftware.TValue6Engine;
 
 namespace TValueApp.Desktop.ViewModels
 {

@@ -14,9 +14,9 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Unity;
 using Microsoft.Win32;
-using Microsoft.Windows.Controls.Ribbon;
-using SolmeVan.TValue6Engine;
-using SolmeVan.TValue6Engine.Enums;
+using System.Windows.Controls.Ribbon;
+using EllaLinSoftware.TValue6Engine;
+using EllaLinSoftware.TValue6Engine.Enums;
 using TValueApp.Desktop.Utilities;
 using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu;
 using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides;
@@ -921,10 +921,9 @@ namespace TValueApp.Desktop.ViewModels
 
                 eventAggregator.GetEvent<WindowDocumentResetEvent>().Publish("ShellVM OpenFileBase");
 
-                // Path.GetExtension returns the extension with its leading dot and in its original
-                // case, so it never equals "TVR". This branch is never taken, and every file
-                // loaded here clears multi-file mode and selects the Home tab.
-                if (Path.GetExtension(fileName) == "TVR")
+                // A ".TVR" file, compared with its dot and in upper case, sets multi-file mode;
+                // any other file clears it and selects the Home tab.
+                if (Path.GetExtension(fileName).ToUpper() == ".TVR")
                 {
                     IsMultiFileMode = true;
                 }
@@ -946,9 +945,9 @@ namespace TValueApp.Desktop.ViewModels
                 Process.Start(myAssemblyFilePath, "\"" + fileName + "\"");
                 Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() => { this.ActivateTab("Home"); }));
             }
-            // This line runs on both branches. After the else branch it adds this window's current
-            // document path to the recent list, not the file that was opened.
-            rfVM.AddRecent(ParentDocument.FullPath);
+            // This line runs on both branches, so the opened file goes on the recent list whether
+            // it was loaded here or in a new process.
+            rfVM.AddRecent(fileName);
         }
 
         #endregion OpenFileBase()

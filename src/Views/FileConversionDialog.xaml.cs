@@ -1,4 +1,3 @@
-using Microsoft.Practices.Prism.Regions;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;

@@ -77,7 +77,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon
 		}
 
 		// public ViewModel proxies
-		public SolmeVan.TValue6Engine.TValueDocument ParentDocument
+		public EllaLinSoftware.TValue6Engine.TValueDocument ParentDocument
 		{
 			get
 			{

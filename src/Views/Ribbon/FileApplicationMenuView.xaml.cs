@@ -3,7 +3,7 @@ namespace TValueApp.Desktop.Views.Ribbon
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
     using TValueApp.Desktop.ViewModels.Ribbon;
 
     /// <summary>

@@ -1,5 +1,4 @@
-using Microsoft.Windows.Controls.Ribbon;
-using Microsoft.Windows.Controls;
+using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
 using System.Windows;
 using TValueApp.Infrastructure.Controls;
@@ -7,7 +6,7 @@ using TValueApp.Desktop.ViewModels.Ribbon;
 
 namespace TValueApp.Desktop.Views.Ribbon
 {
-  public partial class RibbonView : Microsoft.Windows.Controls.Ribbon.Ribbon
+  public partial class RibbonView : System.Windows.Controls.Ribbon.Ribbon
   {
     public RibbonView(RibbonVM viewmodel)
       : base()

@@ -8,7 +8,6 @@ using TValueApp.Infrastructure;
 using TValueApp.Infrastructure.Events;
 using EllaLinSoftware.TValue6Engine;
 using System.Windows;
-using RibbonControlsLibrary;
 
 namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 {

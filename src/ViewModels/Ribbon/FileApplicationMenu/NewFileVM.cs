@@ -122,7 +122,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
         {
             Logging.Log("NewFileVM.cs, NewFile 1");
 
-            TimeValueSoftware.TValue6Engine.TValueDocument newDocument;
+            EllaLinSoftware.TValue6Engine.TValueDocument newDocument;
             // Throws InvalidCastException unless arg is a boxed GuideType; a value outside the
             // switch cases leaves the document unfilled without error.
             GuideType guideType = (GuideType)arg;
@@ -274,7 +274,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
         /// <summary>
         /// Returns the ParentDocument (not the currently active TValueDocument, hence "Parent")
         /// </summary>
-        public TimeValueSoftware.TValue6Engine.TValueDocument ParentDocument
+        public EllaLinSoftware.TValue6Engine.TValueDocument ParentDocument
         {
             get { return tvalueEngineService.MyParentDocument; }
             set

@@ -7,9 +7,9 @@ using System.Windows.Input;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
-using SolmeVan.TValue6Engine.Constants;
-using SolmeVan.TValue6Engine;
-using SolmeVan.TValue6Engine.Enums;
+using EllaLinSoftware.TValue6Engine.Constants;
+using EllaLinSoftware.TValue6Engine;
+using EllaLinSoftware.TValue6Engine.Enums;
 using TValueApp.Infrastructure;
 using System.Collections.ObjectModel;
 using TValueApp.Infrastructure.Events;
@@ -335,7 +335,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
         private bool CanAddDepositWithdrawalGroup(object arg)
         {
 
-            bool result = this.filteredList.Count < SolmeVan.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
+            bool result = this.filteredList.Count < EllaLinSoftware.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
             return result;
         }
 
@@ -363,7 +363,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 
         private bool CanAddLoanPaymentGroup(object arg)
         {
-            bool result = this.filteredList.Count < SolmeVan.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
+            bool result = this.filteredList.Count < EllaLinSoftware.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
             return result;
         }
 
@@ -631,12 +631,12 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     // their defaults on the next launch.
                     if (isResetStartupOptions)
                         File.Delete((Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) +
-                                     @"\TimeValue Software\TValue\6.0\TValueApp.config"));
+                                     @"\EllaLin Software\TValue\6.0\TValueApp.config"));
 
                     if (isResetEventNames)
                     {
                         String[] contents = File.ReadAllLines(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
-                                                              @"\TimeValue Software\TValue 6\TValue6.wks");
+                                                              @"\EllaLin Software\TValue 6\TValue6.wks");
 
                         // convert the string array to an arraylist so we can use the RemoveRange method
                         ArrayList x = new ArrayList(contents);
@@ -681,7 +681,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                         contents = (string[])x.ToArray(typeof(string));
 
                         File.WriteAllLines(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
-                                                              @"\TimeValue Software\TValue 6\TValue6.wks", contents);
+                                                              @"\EllaLin Software\TValue 6\TValue6.wks", contents);
                     }
 
                     // Removing a tag from the default compute settings lets that setting fall back

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using SolmeVan.TValue6Engine;
+using EllaLinSoftware.TValue6Engine;
 using TValueApp.AmortizationScheduleModule.ViewModels;
 using TValueApp.CashFlowMatrixModule.ViewModels;
 using TValueApp.ConsolidatedReportsModule.ViewModels;
@@ -215,10 +215,10 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 		private void CheckForInstalledPrinters(object arg)
 		{
 			// if there are no installed printers then display the printerror screen
-			if (SolmeVan.TValue6Engine.Settings.PrintSettings.InstalledPrinters.Count == 0)
+			if (EllaLinSoftware.TValue6Engine.Settings.PrintSettings.InstalledPrinters.Count == 0)
 			{
 				System.Windows.MessageBoxResult result =
-					LANNOVEXMessageBox.Show("Some features of this application such as print preview, print settings, " +
+					TVSMessageBox.Show("Some features of this application such as print preview, print settings, " +
 					"and report export require a printer.  You have no printers installed.  " +
 					"Would you like to install a printer now?",
 					"Printer Error",
@@ -293,7 +293,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 						this.IsReportEmpty = false;
 						// The render mode is set before GenerateSchedule so the schedule is
 						// produced as a print preview.
-						this.AmortizationReport.ReportRenderAs = SolmeVan.TValue6Engine.Enums.ReportRenderMode.PrintPreview;
+						this.AmortizationReport.ReportRenderAs = EllaLinSoftware.TValue6Engine.Enums.ReportRenderMode.PrintPreview;
 						this.ParentDocument.AmortizationSchedule.GenerateSchedule();
 					}
 					else
@@ -325,7 +325,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
             }
 		}
 
-		public SolmeVan.TValue6Engine.Reports.Amortization.AmortizationReport AmortizationReport
+		public EllaLinSoftware.TValue6Engine.Reports.Amortization.AmortizationReport AmortizationReport
 		{
 			get
 			{
@@ -333,7 +333,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 			}
 		}
 
-		public SolmeVan.TValue6Engine.Settings.PrintSettings PrintSettings
+		public EllaLinSoftware.TValue6Engine.Settings.PrintSettings PrintSettings
 		{
 			get
 			{

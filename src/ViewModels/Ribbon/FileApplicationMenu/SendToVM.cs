@@ -5,14 +5,13 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
-using SolmeVan.TValue6Engine;
-using SolmeVan.TValue6Engine.Enums;
-using SolmeVan.TValue6Engine.Reports;
-using SolmeVan.TValue6Engine.Reports.Amortization;
+using EllaLinSoftware.TValue6Engine;
+using EllaLinSoftware.TValue6Engine.Enums;
+using EllaLinSoftware.TValue6Engine.Reports;
+using EllaLinSoftware.TValue6Engine.Reports.Amortization;
 using TValueApp.AmortizationScheduleModule.ViewModels;
 using TValueApp.Infrastructure;
 using TValueApp.Infrastructure.Controls;
-using System.Windows.Input;
 
 namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 {

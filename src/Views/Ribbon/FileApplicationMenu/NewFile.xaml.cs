@@ -42,7 +42,7 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
     {
       // A ribbon tab header is not remembered, because that focus came from leaving the menu
       // rather than from working in it.
-      if (Keyboard.FocusedElement is Microsoft.Windows.Controls.Ribbon.RibbonTabHeader == false) focusedElement = Keyboard.FocusedElement;
+      if (Keyboard.FocusedElement is System.Windows.Controls.Ribbon.RibbonTabHeader == false) focusedElement = Keyboard.FocusedElement;
     }
 
     private void NewFile_Loaded(object sender, RoutedEventArgs e)

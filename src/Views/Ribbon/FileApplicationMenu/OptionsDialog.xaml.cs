@@ -46,6 +46,10 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
             this.InitializeComponent();
             this.viewmodel = viewmodel;
             this.DataContext = viewmodel;
+            // SelectedItems is a live list, so handing it over now also covers a remove before the
+            // first selection change.
+            this.viewmodel.PositiveSelectionChangedCommand.Execute(this.PositiveEventDataGrid.SelectedItems);
+            this.viewmodel.NegativeSelectionChangedCommand.Execute(this.NegativeEventDataGrid.SelectedItems);
             // The cast throws if the injected service is not a SingletonTValueEngineService.
             this.tvalueEngineService = (SingletonTValueEngineService)tvalueEngineService;
             // The view model raises these events after changing its collections, so the grids can
@@ -357,9 +361,9 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
             // names show up in each document.
             foreach(Window win in Application.Current.Windows)
             {
-                if(win is Views.Shell)
+                if(win is Shell)
                 {
-                    Desktop.Views.Shell parentDoc = win as Desktop.Views.Shell;
+                    Shell parentDoc = win as Shell;
                     parentDoc.Activate();
                     parentDoc.viewmodel.TValueEngineService.MyWorkspace.RefreshDocumentWorkspace(parentDoc.viewmodel.ParentDocument);
                 }
@@ -375,6 +379,20 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
         {
             DataGrid dataGrid = sender as DataGrid;
             dataGrid.Focus();
+        }
+
+        /// <summary>
+        /// No XAML hook turns SelectionChanged into a command, so the event grids hand their
+        /// SelectedItems to the view model here.
+        /// </summary>
+        private void PositiveEventDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            this.viewmodel.PositiveSelectionChangedCommand.Execute(this.PositiveEventDataGrid.SelectedItems);
+        }
+
+        private void NegativeEventDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            this.viewmodel.NegativeSelectionChangedCommand.Execute(this.NegativeEventDataGrid.SelectedItems);
         }
 
     }

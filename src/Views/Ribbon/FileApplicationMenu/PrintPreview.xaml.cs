@@ -43,6 +43,15 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
       scrollViewer.MouseMove += new System.Windows.Input.MouseEventHandler(OnMouseMove);
 
       slider.ValueChanged += new RoutedPropertyChangedEventHandler<double>(OnSliderValueChanged);
+
+      // Every showing of the preview checks for an installed printer, as printing needs one.
+      this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(PrintPreview_IsVisibleChanged);
+    }
+
+    private void PrintPreview_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+    {
+      if ((bool)e.NewValue)
+        viewmodel.CheckForInstalledPrintersCommand.Execute(null);
     }
 
     private void OnMouseMove(object sender, System.Windows.Input.MouseEventArgs e)

@@ -1,8 +1,8 @@
 using System;
 using Microsoft.Practices.Prism.ViewModel;
-using SolmeVan.TValue6Engine;
-using SolmeVan.TValue6Engine.Constants;
-using SolmeVan.TValue6Engine.Enums;
+using EllaLinSoftware.TValue6Engine;
+using EllaLinSoftware.TValue6Engine.Constants;
+using EllaLinSoftware.TValue6Engine.Enums;
 
 namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
 {

@@ -77,7 +77,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                 // Add the payment cash flow
                 EllaLinSoftware.TValue6Engine.CashFlowLine pcfl = newDoc.CashFlowMatrix.CashFlowLines.Add();
                 pcfl.CustomEvent = newDoc.CashFlowSettings.CustomEvents.GetEventByName(PredefinedCustomEventNames.Payment);
-                pcfl.Amount = TVConstants.Global.UNKNOWN;
+                pcfl.Amount = Global.UNKNOWN;
                 // The term is given in years, so for example 30 gives 360 payments.
                 pcfl.Number = this.loanTerm * 12;
                 

@@ -1,4 +1,4 @@
-using SolmeVan.TValue6Engine;
+using EllaLinSoftware.TValue6Engine;
 
 namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
 {

@@ -76,7 +76,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                 // Add the payment cash flow
                 EllaLinSoftware.TValue6Engine.CashFlowLine pcfl = newDoc.CashFlowMatrix.CashFlowLines.Add();
                 pcfl.CustomEvent = newDoc.CashFlowSettings.CustomEvents.GetEventByName(PredefinedCustomEventNames.Payment);
-                pcfl.Amount = TVConstants.Global.UNKNOWN;
+                pcfl.Amount = Global.UNKNOWN;
                 // Terms are in years and payments are monthly, so the 30-year default gives 360
                 // payments.
                 pcfl.Number = this.loanTerm * 12;
@@ -93,7 +93,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                     EllaLinSoftware.TValue6Engine.CashFlowLine bcfl = newDoc.CashFlowMatrix.CashFlowLines.Add();
                     // The balloon event is found by ID 2, not by name as the other events are.
                     bcfl.CustomEvent = newDoc.CashFlowSettings.CustomEvents.GetEventByID(2);
-                    bcfl.Amount = TVConstants.Global.UNKNOWN;
+                    bcfl.Amount = Global.UNKNOWN;
                     bcfl.Number = 1;
                     // The balloon falls on the last payment date, so EndDate must be read after
                     // the payment count has been shortened.

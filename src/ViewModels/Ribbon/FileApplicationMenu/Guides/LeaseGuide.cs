@@ -88,14 +88,14 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                 if (this.advancedPayments > 0)
                 {
                     EllaLinSoftware.TValue6Engine.CashFlowLine ccfl = newDoc.CashFlowMatrix.CashFlowLines.Add();
-                    ccfl.Amount = this.advancedPayments * TVConstants.Global.WEIGHTEDUNKNOWN;
+                    ccfl.Amount = this.advancedPayments * Global.WEIGHTEDUNKNOWN;
                     ccfl.Date = this.startDate;
                     ccfl.Number = 1;
                 }
 
                 // Add the payment cash flow
                 EllaLinSoftware.TValue6Engine.CashFlowLine pcfl = newDoc.CashFlowMatrix.CashFlowLines.Add();
-                pcfl.Amount = TVConstants.Global.UNKNOWN;
+                pcfl.Amount = Global.UNKNOWN;
                 // The advance payments are taken out of the regular series. For example, 3 years ×
                 // 12 − 2 = 34 periodic payments.
                 pcfl.Number = this.term * 12 - this.advancedPayments;

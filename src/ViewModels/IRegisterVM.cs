@@ -1,0 +1,9 @@
+namespace TValueApp.Desktop.ViewModels
+{
+    /// <summary>
+    /// Implemented by RegisterDialogVM; nothing is called through it.
+    /// </summary>
+    public interface IRegisterVM
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
+{
+    /// <summary>
+    /// The key the bootstrapper registers PrintPreviewVM under; nothing is called through it.
+    /// </summary>
+    public interface IPrintPreviewVM
+    {
+    }
+}

@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using EllaLinSoftware.TValue6Engine;
+using EllaLinSoftware.TValue6Engine.Enums;
+using Microsoft.Practices.Prism.Events;
+using TValueApp.Desktop.Utilities;
+using TValueApp.Desktop.ViewModels;
+using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu;
+using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides;
+using TValueApp.Infrastructure;
+using Xunit;
+
+namespace TValue.Tests
+{
+    /// <summary>
+    /// The file-menu view models and dialogs, through the commands and properties their views bind,
+    /// on the paths that show no window.
+    /// </summary>
+    [Collection("Workspace")]
+    public class ViewModelTests : IDisposable
+    {
+        private readonly string folder;
+        private readonly TValueDocument document;
+        private readonly SingletonTValueEngineService service;
+
+        public ViewModelTests()
+        {
+            folder = Path.Combine(Path.GetTempPath(), "ViewModelTests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            Workspace.DataFolder = folder;
+            Workspace.Reset();
+            document = Workspace.SingletonInstance.CreateTValueDocument(false, true, 1L);
+            service = ServiceFor(document);
+        }
+
+        public void Dispose()
+        {
+            document.Dispose();
+            Workspace.Reset();
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// The service's constructor asks the engine for a parent document, which needs a licence.
+        /// The tests work behind the licence, so the service is made without its constructor and
+        /// holds a document that is not a parent.
+        /// </summary>
+        private static SingletonTValueEngineService ServiceFor(TValueDocument doc)
+        {
+            var engineService = (SingletonTValueEngineService)FormatterServices.GetUninitializedObject(typeof(SingletonTValueEngineService));
+            typeof(SingletonTValueEngineService).GetProperty("MyWorkspace").SetValue(engineService, Workspace.SingletonInstance, null);
+            engineService.MyParentDocument = doc;
+            return engineService;
+        }
+
+        [Fact]
+        public void FileConversionDialog_SaveTV5_WritesTheDocumentAsATV5File()
+        {
+            document.Save(Path.Combine(folder, "Loan.TV6"));
+            var vm = new FileConversionDialogVM(new EventAggregator(), service) { Warning = "Save this file in another format?" };
+
+            Assert.True(vm.SaveTV5Command.CanExecute(null));
+            vm.SaveTV5Command.Execute(null);
+
+            Assert.True(File.Exists(Path.Combine(folder, "Loan.TV5")));
+            Assert.Equal("TV5", document.FileExtension);
+        }
+
+        [Fact]
+        public void FileConversionDialog_RefusesTV5_WhenTheWarningIsTheEngines434()
+        {
+            // A points-and-fees line is one TValue 5 files cannot hold.
+            document.CashFlowMatrix.CashFlowLines.Add().SpecialSeriesType = TVSpecialSeriesType.PointsAndFees;
+            string refusal;
+            Assert.False(document.CanSave(Path.Combine(folder, "Loan.TV5"), out refusal));
+
+            var vm = new FileConversionDialogVM(new EventAggregator(), service) { Warning = refusal };
+
+            Assert.False(vm.SaveTV5Command.CanExecute(null));
+            Assert.True(vm.SaveTV6Command.CanExecute(null));
+        }
+
+        [Fact]
+        public void PrintPreview_CopiesCommands_ChangeTheCopiesAndReenableDecrement()
+        {
+            var vm = new PrintPreviewVM(service, new EventAggregator(), null);
+            bool decrementRequeried = false;
+            vm.DecrementCopiesCommand.CanExecuteChanged += (s, e) => decrementRequeried = true;
+            Assert.False(vm.DecrementCopiesCommand.CanExecute(null));
+
+            vm.IncrementCopiesCommand.Execute(null);
+            vm.IncrementCopiesCommand.Execute(null);
+            vm.DecrementCopiesCommand.Execute(null);
+
+            Assert.Equal(2, vm.PrintSettings.Copies);
+            Assert.True(decrementRequeried);
+            Assert.True(vm.DecrementCopiesCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void PrintPreview_PagingCommands_MoveThroughTheReportPages()
+        {
+            var vm = new PrintPreviewVM(service, new EventAggregator(), null);
+            bool nextRequeried = false;
+            vm.NextPageCommand.CanExecuteChanged += (s, e) => nextRequeried = true;
+            new BasicMortgageGuide { LoanAmount = 100000, InterestRate = 6, LoanTerm = 10 }.FillDocument(document);
+            document.AmortizationSchedule.GenerateSchedule();
+
+            // The preview image binding lays the report out, which counts its pages.
+            Assert.NotEmpty(vm.AmortizationReport.PreviewPageImage);
+            Assert.True(vm.PrintSettings.PageCount > 1);
+            Assert.True(nextRequeried);
+            Assert.False(vm.PreviousPageCommand.CanExecute(null));
+
+            vm.NextPageCommand.Execute(null);
+            Assert.Equal(2, vm.PrintSettings.CurrentPage);
+            Assert.True(vm.PreviousPageCommand.CanExecute(null));
+
+            vm.PreviousPageCommand.Execute(null);
+            Assert.Equal(1, vm.PrintSettings.CurrentPage);
+        }
+
+        [Fact]
+        public void Options_GroupAndEventCommands_AddAGroupAndAddAndRemoveItsEvent()
+        {
+            var vm = new OptionsVM(new EventAggregator(), service);
+            vm.NewEventGroupAdded += delegate { };
+            vm.PositiveCashFlowEventAdded += delegate { };
+            vm.PositiveCashFlowEventRemoved += delegate { };
+            int groups = vm.CEG.Count;
+
+            vm.AddLoanPaymentGroupCommand.Execute(null);
+
+            Assert.Equal(groups + 1, vm.CEG.Count);
+            CustomEventGroup group = vm.SelectedEventGroup;
+            Assert.Same(vm.CEG.Last(), group);
+            Assert.Equal(TVCustomGroupType.LoanPayment, group.GroupType);
+
+            // A group keeps its last event of a kind, so two are added and one removed.
+            vm.AddPositiveCashFlowEventCommand.Execute(null);
+            vm.AddPositiveCashFlowEventCommand.Execute(null);
+            CustomEvent added = vm.SelectedPositiveCashFlowEvent;
+            Assert.Equal(2, group.FilteredPositiveCashFlowEvents.Count);
+
+            // The view passes the grid's SelectedItems on every selection change.
+            vm.PositiveSelectionChangedCommand.Execute(new List<CustomEvent> { added });
+            Assert.True(vm.RemovePositiveCashFlowEventCommand.CanExecute(null));
+            vm.RemovePositiveCashFlowEventCommand.Execute(null);
+
+            Assert.DoesNotContain(added, group.FilteredPositiveCashFlowEvents);
+            Assert.Single(group.FilteredPositiveCashFlowEvents);
+        }
+
+        [Fact]
+        public void Options_DefaultCompounding_IsSavedForTheNextStart()
+        {
+            var vm = new OptionsVM(new EventAggregator(), service);
+
+            vm.CFSettings_DefaultCompoundPeriod = TVCompoundPeriod.Quarterly;
+
+            Workspace.Reset();
+            Assert.Equal(TVCompoundPeriod.Quarterly, Workspace.SingletonInstance.DefaultCashFlowSettings.DefaultCompoundPeriod);
+        }
+
+        [Fact]
+        public void Info_WithoutALicence_ShowsAnEvaluationCopy()
+        {
+            var vm = new InfoVM(service, new EventAggregator());
+
+            Assert.Equal("Evaluation Copy", vm.ActivationStatus);
+            Assert.Equal(vm.Expiration, vm.TV6Expiration);
+        }
+
+        [Fact]
+        public void EnumDataProvider_FilteredCompoundPeriods_LeaveOutNone()
+        {
+            Array periods = EnumDataProvider.Filtered_TVCompoundPeriod(typeof(TVCompoundPeriod));
+
+            var expected = Enum.GetValues(typeof(TVCompoundPeriod)).Cast<TVCompoundPeriod>().Where(p => p != TVCompoundPeriod.None);
+            Assert.Equal(expected, periods.Cast<TVCompoundPeriod>());
+        }
+    }
+}
