@@ -13,24 +13,9 @@ namespace TValue.Tests
     /// (or a schedule worked by hand), not from the engine.
     /// </summary>
     [Collection("Workspace")]
-    public class EngineCalculationTests : IDisposable
+    public class EngineCalculationTests : WorkspaceTest
     {
         private static readonly DateTime Start = new DateTime(2024, 1, 15);
-        private readonly string folder;
-
-        public EngineCalculationTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "EngineCalculationTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-        }
-
-        public void Dispose()
-        {
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
 
         [Fact]
         public void FixedRatePaymentIsSolvedSoTheLoanAmortizesToZero()
@@ -234,32 +219,6 @@ namespace TValue.Tests
             Assert.Equal(12, line.Number);
             Assert.Equal(Start, line.Date);
             Assert.Equal(TVCompoundPeriod.Monthly, doc.CashFlowMatrix.Compounding);
-        }
-
-        /// <summary>The monthly payment that amortizes the loan: P i / (1 - (1 + i)^-n).</summary>
-        private static double Annuity(double loan, double rate, int count)
-        {
-            return loan * rate / (1 - Math.Pow(1 + rate, -count));
-        }
-
-        private static TValueDocument NewDocument(double rate)
-        {
-            TValueDocument doc = Workspace.SingletonInstance.CreateTValueDocument(false, true, 1);
-            doc.CashFlowMatrix.NominalAnnualRate = rate;
-            doc.CashFlowMatrix.Compounding = TVCompoundPeriod.Monthly;
-            doc.ComputeSettings.ComputeMethod = TVComputeMethod.Normal;
-            doc.ComputeSettings.YearLength = TVYearLength.Y365;
-            return doc;
-        }
-
-        private static CashFlowLine Line(TValueDocument doc, string eventName, double amount, int number, DateTime date)
-        {
-            CashFlowLine line = doc.CashFlowMatrix.CashFlowLines.Add();
-            line.CustomEvent = doc.CashFlowSettings.CustomEvents.GetEventByName(eventName);
-            line.Amount = amount;
-            line.Number = number;
-            line.Date = date;
-            return line;
         }
     }
 }

@@ -11,24 +11,9 @@ namespace TValue.Tests
 {
     /// <summary>The document rules the jobs rest on: line defaults, edits, undo and the files.</summary>
     [Collection("Workspace")]
-    public class EngineDocumentTests : IDisposable
+    public class EngineDocumentTests : WorkspaceTest
     {
         private static readonly DateTime Start = new DateTime(2024, 1, 31);
-        private readonly string folder;
-
-        public EngineDocumentTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "EngineDocumentTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-        }
-
-        public void Dispose()
-        {
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
 
         [Theory]
         [InlineData(false)]
@@ -256,11 +241,6 @@ namespace TValue.Tests
             Assert.EndsWith("[E 2001]", ex.Message);
             Assert.Equal(before, Describe(doc));
             Assert.Equal("", doc.DirectoryName);
-        }
-
-        private static TValueDocument NewDocument()
-        {
-            return Workspace.SingletonInstance.CreateTValueDocument(false, true, 1);
         }
 
         /// <summary>A quarterly loan at 7.5 % over a 360-day year with a solved payment series.</summary>

@@ -11,35 +11,9 @@ namespace TValue.Tests
 {
     /// <summary>Event groups and events, the workspace defaults and TValue6.wks.</summary>
     [Collection("Workspace")]
-    public class EngineSettingsTests : IDisposable
+    public class EngineSettingsTests : WorkspaceTest
     {
-        private readonly string folder;
-        private readonly List<TValueDocument> documents = new List<TValueDocument>();
-
-        public EngineSettingsTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "EngineSettingsTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-        }
-
-        public void Dispose()
-        {
-            foreach (TValueDocument document in documents)
-                document.Dispose();
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
-
         private string WksPath { get { return Path.Combine(folder, "TValue6.wks"); } }
-
-        private TValueDocument NewDocument()
-        {
-            TValueDocument document = Workspace.SingletonInstance.CreateTValueDocument(false, true, 1);
-            documents.Add(document);
-            return document;
-        }
 
         /// <summary>Starts the program again: the next document reads TValue6.wks afresh.</summary>
         private TValueDocument NewDocumentAfterRestart()

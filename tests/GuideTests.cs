@@ -13,29 +13,9 @@ namespace TValue.Tests
     /// formula, rounded to cents as a payment is; balances are carried at full precision.
     /// </summary>
     [Collection("Workspace")]
-    public class GuideTests : IDisposable
+    public class GuideTests : WorkspaceTest
     {
         private static readonly DateTime Start = new DateTime(2024, 1, 15);
-        private readonly string folder;
-
-        public GuideTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "GuideTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-        }
-
-        public void Dispose()
-        {
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
-
-        private static TValueDocument NewDocument()
-        {
-            return Workspace.SingletonInstance.CreateTValueDocument(false, true, 1L);
-        }
 
         /// <summary>Level payment that repays <paramref name="loan"/> over n periods at rate r per period.</summary>
         private static double Payment(double loan, double r, int n)

@@ -8,24 +8,8 @@ namespace TValue.Tests
 {
     /// <summary>The engine service each window's bootstrapper makes first.</summary>
     [Collection("Workspace")]
-    public class InfrastructureTests : IDisposable
+    public class InfrastructureTests : WorkspaceTest
     {
-        private readonly string folder;
-
-        public InfrastructureTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "InfrastructureTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-        }
-
-        public void Dispose()
-        {
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
-
         [Fact]
         public void EngineService_WithoutALicence_PassesOnTheEnginesRefusal()
         {

@@ -7,24 +7,8 @@ namespace TValue.Tests
 {
     /// <summary>The licence check: without a key nothing passes it.</summary>
     [Collection("Workspace")]
-    public class LicenceTests : IDisposable
+    public class LicenceTests : WorkspaceTest
     {
-        private readonly string folder;
-
-        public LicenceTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "LicenceTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-        }
-
-        public void Dispose()
-        {
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
-
         [Fact]
         public void CreateTValueDocument_RefusesAParentWith220_AndMakesOtherDocuments()
         {

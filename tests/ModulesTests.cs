@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using EllaLinSoftware.TValue6Engine;
 using EllaLinSoftware.TValue6Engine.Constants;
 using EllaLinSoftware.TValue6Engine.Enums;
@@ -21,25 +20,10 @@ namespace TValue.Tests
     /// annuity formula and a schedule worked by hand with interest rounded to cents.
     /// </summary>
     [Collection("Workspace")]
-    public class ModulesTests : IDisposable
+    public class ModulesTests : WorkspaceTest
     {
         private static readonly DateTime Start = new DateTime(2024, 1, 15);
-        private readonly string folder;
         private readonly EventAggregator eventAggregator = new EventAggregator();
-
-        public ModulesTests()
-        {
-            folder = Path.Combine(Path.GetTempPath(), "ModulesTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-        }
-
-        public void Dispose()
-        {
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
 
         [Fact]
         public void CalculateSolvesTheUnknownPayment()
@@ -208,38 +192,6 @@ namespace TValue.Tests
             Assert.Equal(215838.45, vm.TotalOfPayments, 2);
             Assert.Equal(financeCharge, vm.FinanceCharge, 2);
             Assert.Equal(apr, vm.AnnualPercentageRate, 3);
-        }
-
-        /// <summary>
-        /// The window's service holding a document made behind the licence check (a parent
-        /// document needs a licence, so the service's own constructor is not run).
-        /// </summary>
-        private static SingletonTValueEngineService Service(TValueDocument doc)
-        {
-            SingletonTValueEngineService service =
-                (SingletonTValueEngineService)FormatterServices.GetUninitializedObject(typeof(SingletonTValueEngineService));
-            service.MyParentDocument = doc;
-            return service;
-        }
-
-        private static TValueDocument NewDocument(double rate)
-        {
-            TValueDocument doc = Workspace.SingletonInstance.CreateTValueDocument(false, true, 1);
-            doc.CashFlowMatrix.NominalAnnualRate = rate;
-            doc.CashFlowMatrix.Compounding = TVCompoundPeriod.Monthly;
-            doc.ComputeSettings.ComputeMethod = TVComputeMethod.Normal;
-            doc.ComputeSettings.YearLength = TVYearLength.Y365;
-            return doc;
-        }
-
-        private static CashFlowLine Line(TValueDocument doc, string eventName, double amount, int number, DateTime date)
-        {
-            CashFlowLine line = doc.CashFlowMatrix.CashFlowLines.Add();
-            line.CustomEvent = doc.CashFlowSettings.CustomEvents.GetEventByName(eventName);
-            line.Amount = amount;
-            line.Number = number;
-            line.Date = date;
-            return line;
         }
     }
 }

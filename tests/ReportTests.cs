@@ -14,9 +14,8 @@ namespace TValue.Tests
 {
     /// <summary>The amortization report's preview, copies, paging and PDF export.</summary>
     [Collection("Workspace")]
-    public class ReportTests : IDisposable
+    public class ReportTests : WorkspaceTest
     {
-        private readonly string folder;
         private readonly TValueDocument document;
 
         public ReportTests()
@@ -27,18 +26,13 @@ namespace TValue.Tests
             {
                 GlobalFontSettings.FontResolver = DejaVuFontResolver.Instance;
             }
-            folder = Path.Combine(Path.GetTempPath(), "ReportTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-            document = Workspace.SingletonInstance.CreateTValueDocument(false, true, 1);
+            document = NewDocument();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             document.Dispose();
-            Workspace.Reset();
-            Directory.Delete(folder, true);
+            base.Dispose();
         }
 
         [Fact]

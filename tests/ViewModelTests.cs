@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using EllaLinSoftware.TValue6Engine;
 using EllaLinSoftware.TValue6Engine.Enums;
 using Microsoft.Practices.Prism.Events;
@@ -20,40 +19,21 @@ namespace TValue.Tests
     /// on the paths that show no window.
     /// </summary>
     [Collection("Workspace")]
-    public class ViewModelTests : IDisposable
+    public class ViewModelTests : WorkspaceTest
     {
-        private readonly string folder;
         private readonly TValueDocument document;
         private readonly SingletonTValueEngineService service;
 
         public ViewModelTests()
         {
-            folder = Path.Combine(Path.GetTempPath(), "ViewModelTests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            Workspace.DataFolder = folder;
-            Workspace.Reset();
-            document = Workspace.SingletonInstance.CreateTValueDocument(false, true, 1L);
-            service = ServiceFor(document);
+            document = NewDocument();
+            service = Service(document);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             document.Dispose();
-            Workspace.Reset();
-            Directory.Delete(folder, true);
-        }
-
-        /// <summary>
-        /// The service's constructor asks the engine for a parent document, which needs a licence.
-        /// The tests work behind the licence, so the service is made without its constructor and
-        /// holds a document that is not a parent.
-        /// </summary>
-        private static SingletonTValueEngineService ServiceFor(TValueDocument doc)
-        {
-            var engineService = (SingletonTValueEngineService)FormatterServices.GetUninitializedObject(typeof(SingletonTValueEngineService));
-            typeof(SingletonTValueEngineService).GetProperty("MyWorkspace").SetValue(engineService, Workspace.SingletonInstance, null);
-            engineService.MyParentDocument = doc;
-            return engineService;
+            base.Dispose();
         }
 
         [Fact]
