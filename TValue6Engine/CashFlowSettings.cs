@@ -280,17 +280,32 @@ namespace EllaLinSoftware.TValue6Engine
 
         #region Events of the groups
 
-        /// <summary>A free group ID: above every ID in the defaults and the live documents, so a refresh cannot mix groups up.</summary>
+        /// <summary>
+        /// A group ID this workspace never gave before, so a refresh or a load cannot mix groups up:
+        /// the next one kept in TValue6.wks, or above every ID in the defaults and the live
+        /// documents when that is higher.
+        /// </summary>
         internal int NewGroupID()
         {
-            return Workspace.AllCashFlowSettings().Concat(new[] { this })
-                .SelectMany(s => s.CustomEventGroups).Select(g => g.ID).DefaultIfEmpty(0).Max() + 1;
+            return NewID("NextGroupID", Workspace.AllCashFlowSettings().Concat(new[] { this })
+                .SelectMany(s => s.CustomEventGroups).Select(g => g.ID));
         }
 
         internal int NewEventID()
         {
-            return Workspace.AllCashFlowSettings().Concat(new[] { this })
-                .SelectMany(s => s.CustomEvents).Select(e => e.ID).DefaultIfEmpty(0).Max() + 1;
+            return NewID("NextEventID", Workspace.AllCashFlowSettings().Concat(new[] { this })
+                .SelectMany(s => s.CustomEvents).Select(e => e.ID));
+        }
+
+        /// <summary>Gives the ID and keeps the next one in TValue6.wks at once, as a document may keep the ID in its file.</summary>
+        private int NewID(string tag, IEnumerable<int> inUse)
+        {
+            int kept;
+            int.TryParse(GetString(tag), out kept);
+            int id = Math.Max(kept, inUse.DefaultIfEmpty(0).Max() + 1);
+            SetTag(tag, id + 1);
+            Workspace.WriteFile(false);
+            return id;
         }
 
         /// <summary>Registers an event in CustomEvents and in its group's filtered list.</summary>

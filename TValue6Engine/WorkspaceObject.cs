@@ -66,6 +66,13 @@ namespace EllaLinSoftware.TValue6Engine
 
     public class ComputeSettings : WorkspaceObject
     {
+        private TVComputeMethod computeMethod;
+        private TVDateCountMethod dateCountMethod;
+        private TVYearLength yearLength;
+        private TVCanadianYearBasis canadianYearBasis;
+        private TVCanadianOddDays canadianOddDays;
+        private bool isWholeDollarOnly;
+
         /// <summary>A document's settings start as a copy of the workspace defaults; document null makes the defaults.</summary>
         internal ComputeSettings(Workspace workspace, TValueDocument document) : base(workspace)
         {
@@ -79,13 +86,53 @@ namespace EllaLinSoftware.TValue6Engine
         /// <summary>The document these settings belong to; null for the workspace defaults.</summary>
         internal TValueDocument Document { get; private set; }
 
-        public TVComputeMethod ComputeMethod { get; set; }
-        public TVDateCountMethod DateCountMethod { get; set; }
-        public TVYearLength YearLength { get; set; }
-        public TVCanadianYearBasis CanadianYearBasis { get; set; }
-        public TVCanadianOddDays CanadianOddDays { get; set; }
+        public TVComputeMethod ComputeMethod
+        {
+            get { return computeMethod; }
+            set { TVComputeMethod old = computeMethod; computeMethod = value; Changed(old, value, v => ComputeMethod = v); }
+        }
+
+        public TVDateCountMethod DateCountMethod
+        {
+            get { return dateCountMethod; }
+            set { TVDateCountMethod old = dateCountMethod; dateCountMethod = value; Changed(old, value, v => DateCountMethod = v); }
+        }
+
+        public TVYearLength YearLength
+        {
+            get { return yearLength; }
+            set { TVYearLength old = yearLength; yearLength = value; Changed(old, value, v => YearLength = v); }
+        }
+
+        public TVCanadianYearBasis CanadianYearBasis
+        {
+            get { return canadianYearBasis; }
+            set { TVCanadianYearBasis old = canadianYearBasis; canadianYearBasis = value; Changed(old, value, v => CanadianYearBasis = v); }
+        }
+
+        public TVCanadianOddDays CanadianOddDays
+        {
+            get { return canadianOddDays; }
+            set { TVCanadianOddDays old = canadianOddDays; canadianOddDays = value; Changed(old, value, v => CanadianOddDays = v); }
+        }
+
         /// <summary>Results are rounded to whole dollars instead of cents.</summary>
-        public bool IsWholeDollarOnly { get; set; }
+        public bool IsWholeDollarOnly
+        {
+            get { return isWholeDollarOnly; }
+            set { bool old = isWholeDollarOnly; isWholeDollarOnly = value; Changed(old, value, v => IsWholeDollarOnly = v); }
+        }
+
+        /// <summary>
+        /// A document's setting changes its figures as the matrix's setters do: the document is
+        /// changed and the edit is a step of its undo. The workspace defaults (no document) and a
+        /// document still being made record nothing.
+        /// </summary>
+        private void Changed<T>(T old, T value, Action<T> set)
+        {
+            if (Document != null && Document.CashFlowMatrix != null && !Equals(old, value))
+                Document.CashFlowMatrix.Changed(() => set(old), () => set(value), true);
+        }
 
         /// <summary>Saves these settings as the workspace defaults.</summary>
         public void SaveSettingsAsDefault()

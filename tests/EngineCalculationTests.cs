@@ -178,6 +178,24 @@ namespace TValue.Tests
         }
 
         [Fact]
+        public void SortAfterCalculateKeepsTheLastPaymentSoTheScheduleEndsAtZero()
+        {
+            // 250,000 at 6.5 % over 360 months, the payments entered before the loan: the payment
+            // is 1580.17, and run by hand in cents the last payment is 1580.55.
+            TValueDocument doc = NewDocument(6.5);
+            CashFlowLine payment = Line(doc, PredefinedCustomEventNames.Payment, Global.UNKNOWN, 360, Start.AddMonths(1));
+            Line(doc, PredefinedCustomEventNames.Loan, 250000, 1, Start);
+            doc.Calculate();
+
+            doc.CashFlowMatrix.CashFlowLines.SortAll();
+            doc.AmortizationSchedule.GenerateSchedule();
+
+            Assert.Equal(Math.Round(Annuity(250000, 0.065 / 12, 360), 2), payment.Amount, 2);
+            Assert.Equal(1580.55, doc.AmortizationSchedule.Rows.Last().Amount, 2);
+            Assert.Equal(0, doc.AmortizationSchedule.Rows.Last().Balance, 2);
+        }
+
+        [Fact]
         public void UnknownThatWouldBeNegativeIsRefused()
         {
             TValueDocument doc = NewDocument(0);

@@ -141,6 +141,22 @@ namespace TValue.Tests
         }
 
         [Fact]
+        public void ComputeSettingChangeMarksTheDocumentChangedAndIsUndone()
+        {
+            TValueDocument doc = NewDocument();
+            doc.IsDirty = false;
+            doc.UndoRedoManager.Clear();
+
+            doc.ComputeSettings.YearLength = TVYearLength.Y360;
+            Assert.True(doc.IsDirty);
+
+            doc.UndoRedoManager.Undo();
+            Assert.Equal(TVYearLength.Y365, doc.ComputeSettings.YearLength);
+            Assert.False(doc.UndoRedoManager.IsUndoPossible);
+            Assert.Equal(TVYearLength.Y365, Workspace.SingletonInstance.DefaultComputeSettings.YearLength);
+        }
+
+        [Fact]
         public void Tv6RoundTripKeepsTheWholeDocument()
         {
             TValueDocument doc = FilledDocument();

@@ -260,6 +260,21 @@ namespace TValue.Tests
         }
 
         [Fact]
+        public void NewIDs_AfterARestart_AreNotOnesGivenBefore()
+        {
+            // A document's own group, kept in its file and not in the defaults, as the Lease guide
+            // makes: the factory has groups 0 and 1 and events 1 to 3.
+            CustomEventGroup own = NewDocument().CashFlowSettings.AddNewCustomEventGroup("Leases", TVCustomGroupType.LoanPayment, true, true);
+            Assert.Equal(2, own.ID);
+            Assert.Equal(4, own.AddPositiveCashFlowEvent().ID);
+
+            CustomEventGroup next = NewDocumentAfterRestart().CashFlowSettings.AddNewCustomEventGroup("Savings", TVCustomGroupType.DepositWithdrawal, true, true);
+
+            Assert.Equal(3, next.ID);
+            Assert.Equal(5, next.AddPositiveCashFlowEvent().ID);
+        }
+
+        [Fact]
         public void SettingsXml_KeepsTheDocumentsGroupsEventsAndComputeSettings()
         {
             TValueDocument doc = NewDocument();
