@@ -1,4 +1,8 @@
+using System;
+using System.Configuration;
+using System.IO;
 using TValueApp.Desktop.Properties;
+using TValueApp.Desktop.Utilities;
 using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu;
 using Xunit;
 
@@ -25,6 +29,43 @@ namespace TValue.Tests
             Assert.False(string.IsNullOrEmpty(info.ProductName));
             Assert.False(string.IsNullOrEmpty(info.Version));
             Assert.False(string.IsNullOrEmpty(info.Copyright));
+        }
+
+        [Fact]
+        public void RecentFiles_PastTheCapOf50_DropTheOldestUnpinnedAndKeepThePinned()
+        {
+            // The program's settings provider logs its folder's Windows access rules, which Mono
+            // cannot read, so the settings are kept in memory here.
+            foreach (SettingsProperty property in Settings.Default.Properties)
+                property.Provider = new MemorySettingsProvider();
+            var pinned = new RecentFileInfo { FilePath = "Loans", FileName = "Pinned.TV6", IsPinned = true, LastAccess = new DateTime(2020, 1, 1) };
+            Settings.Default.RecentFiles = new RecentFilesSerializableObservableCollection { pinned };
+            var vm = new RecentFilesVM();
+
+            for (int i = 0; i < 51; i++)
+                vm.AddRecent(Path.Combine("Loans", "Loan" + i + ".TV6"));
+
+            Assert.Equal(50, Settings.Default.RecentFiles.Count);
+            Assert.Contains(pinned, Settings.Default.RecentFiles);
+            Assert.DoesNotContain(Settings.Default.RecentFiles, f => f.FileName == "Loan0.TV6");
+            Assert.Contains(Settings.Default.RecentFiles, f => f.FileName == "Loan50.TV6");
+        }
+
+        private class MemorySettingsProvider : SettingsProvider
+        {
+            public override string ApplicationName { get; set; }
+
+            public override SettingsPropertyValueCollection GetPropertyValues(SettingsContext context, SettingsPropertyCollection properties)
+            {
+                var values = new SettingsPropertyValueCollection();
+                foreach (SettingsProperty property in properties)
+                    values.Add(new SettingsPropertyValue(property));
+                return values;
+            }
+
+            public override void SetPropertyValues(SettingsContext context, SettingsPropertyValueCollection values)
+            {
+            }
         }
     }
 }

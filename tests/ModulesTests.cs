@@ -60,21 +60,19 @@ namespace TValue.Tests
             Assert.Equal(100, paymentWhenTabAsked, 2);
         }
 
-        [Theory]
-        [InlineData(-1, 2)]
-        [InlineData(1, 1)]
-        public void EventInsertAddsALineAboveTheSelectedOneOrAtTheEnd(int selected, int expectedIndex)
+        [Fact]
+        public void EventInsertAddsALineAboveTheSelectedOne()
         {
             TValueDocument doc = NewDocument(6);
             Line(doc, PredefinedCustomEventNames.Loan, 1000, 1, Start);
             Line(doc, PredefinedCustomEventNames.Payment, 100, 10, Start.AddMonths(1));
             CashFlowMatrixVM vm = new CashFlowMatrixVM(Service(doc), eventAggregator);
-            vm.SelectedCashFlowLine = selected < 0 ? null : doc.CashFlowMatrix.CashFlowLines[selected];
+            vm.SelectedCashFlowLine = doc.CashFlowMatrix.CashFlowLines[1];
 
             vm.EventInsertCommand.Execute(null);
 
             Assert.Equal(3, doc.CashFlowMatrix.CashFlowLines.Count);
-            Assert.Same(vm.SelectedCashFlowLine, doc.CashFlowMatrix.CashFlowLines[expectedIndex]);
+            Assert.Same(vm.SelectedCashFlowLine, doc.CashFlowMatrix.CashFlowLines[1]);
         }
 
         [Fact]

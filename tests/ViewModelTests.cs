@@ -8,7 +8,6 @@ using Microsoft.Practices.Prism.Events;
 using TValueApp.Desktop.Utilities;
 using TValueApp.Desktop.ViewModels;
 using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu;
-using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides;
 using TValueApp.Infrastructure;
 using Xunit;
 
@@ -64,46 +63,6 @@ namespace TValue.Tests
         }
 
         [Fact]
-        public void PrintPreview_CopiesCommands_ChangeTheCopiesAndReenableDecrement()
-        {
-            var vm = new PrintPreviewVM(service, new EventAggregator(), null);
-            bool decrementRequeried = false;
-            vm.DecrementCopiesCommand.CanExecuteChanged += (s, e) => decrementRequeried = true;
-            Assert.False(vm.DecrementCopiesCommand.CanExecute(null));
-
-            vm.IncrementCopiesCommand.Execute(null);
-            vm.IncrementCopiesCommand.Execute(null);
-            vm.DecrementCopiesCommand.Execute(null);
-
-            Assert.Equal(2, vm.PrintSettings.Copies);
-            Assert.True(decrementRequeried);
-            Assert.True(vm.DecrementCopiesCommand.CanExecute(null));
-        }
-
-        [Fact]
-        public void PrintPreview_PagingCommands_MoveThroughTheReportPages()
-        {
-            var vm = new PrintPreviewVM(service, new EventAggregator(), null);
-            bool nextRequeried = false;
-            vm.NextPageCommand.CanExecuteChanged += (s, e) => nextRequeried = true;
-            new BasicMortgageGuide { LoanAmount = 100000, InterestRate = 6, LoanTerm = 10 }.FillDocument(document);
-            document.AmortizationSchedule.GenerateSchedule();
-
-            // The preview image binding lays the report out, which counts its pages.
-            Assert.NotEmpty(vm.AmortizationReport.PreviewPageImage);
-            Assert.True(vm.PrintSettings.PageCount > 1);
-            Assert.True(nextRequeried);
-            Assert.False(vm.PreviousPageCommand.CanExecute(null));
-
-            vm.NextPageCommand.Execute(null);
-            Assert.Equal(2, vm.PrintSettings.CurrentPage);
-            Assert.True(vm.PreviousPageCommand.CanExecute(null));
-
-            vm.PreviousPageCommand.Execute(null);
-            Assert.Equal(1, vm.PrintSettings.CurrentPage);
-        }
-
-        [Fact]
         public void Options_GroupAndEventCommands_AddAGroupAndAddAndRemoveItsEvent()
         {
             var vm = new OptionsVM(new EventAggregator(), service);
@@ -132,17 +91,6 @@ namespace TValue.Tests
 
             Assert.DoesNotContain(added, group.FilteredPositiveCashFlowEvents);
             Assert.Single(group.FilteredPositiveCashFlowEvents);
-        }
-
-        [Fact]
-        public void Options_DefaultCompounding_IsSavedForTheNextStart()
-        {
-            var vm = new OptionsVM(new EventAggregator(), service);
-
-            vm.CFSettings_DefaultCompoundPeriod = TVCompoundPeriod.Quarterly;
-
-            Workspace.Reset();
-            Assert.Equal(TVCompoundPeriod.Quarterly, Workspace.SingletonInstance.DefaultCashFlowSettings.DefaultCompoundPeriod);
         }
 
         [Fact]

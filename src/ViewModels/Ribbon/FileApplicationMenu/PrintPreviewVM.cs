@@ -196,7 +196,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 			// The dialog edits the document's own PrinterSettings, so a refresh afterwards is
 			// needed for bound values and paging flags to pick up the change.
 			PageSetupDialog pageSetupDialog = new PageSetupDialog();
-			pageSetupDialog.PrinterSettings = ParentDocument.PrintSettings.PrintDocument.PrinterSettings;
+			pageSetupDialog.Document = ParentDocument.PrintSettings.PrintDocument;
 			pageSetupDialog.ShowDialog();
 			this.PrintSettings.RefreshPropertiesProxy();
 		}
