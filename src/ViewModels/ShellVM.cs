@@ -337,6 +337,7 @@ namespace TValueApp.Desktop.ViewModels
 
         private void OpenAmortizationTab(object arg)
         {
+            CommitFocusedElement();
             // The schedule is not navigated to directly. A compute request is published, and its
             // handler is expected to compute and then open the report. Nothing is published if the
             // schedule is already showing.
@@ -479,6 +480,7 @@ namespace TValueApp.Desktop.ViewModels
 
         private void Print(object arg)
         {
+            CommitFocusedElement();
             var dispatcher = System.Windows.Application.Current.Dispatcher;
 
             // Printing is queued at background priority so that pending input and bindings finish
@@ -960,7 +962,7 @@ namespace TValueApp.Desktop.ViewModels
         ///   rather than having to fire a PreviewLostKeyboardFocus event
         ///   or change tabs (which also results in focus loss)
         /// </summary>
-        private static void CommitFocusedElement()
+        internal static void CommitFocusedElement()
         {
             // Focus is cleared from its scope and then given back, so that bindings which update
             // on lost focus write their values through. The element still has focus afterwards.

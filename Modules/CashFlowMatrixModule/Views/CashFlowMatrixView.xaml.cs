@@ -16,10 +16,10 @@ namespace TValueApp.CashFlowMatrixModule.Views
         }
 
         /// <summary>
-        /// The ribbon is its own focus scope, so clicking one of its commands takes keyboard focus
-        /// without ending the grid's edit or the lost-focus binding of the box that had it. Both
-        /// are written to the document here, before the command acts; the setters skip unchanged
-        /// values, so an edit stays one undo step.
+        /// A ribbon button takes no keyboard focus when clicked, so the ribbon, Ctrl+3, Print and
+        /// Save first call ShellVM.CommitFocusedElement, which clears keyboard focus and gives it
+        /// back. The grid's edit and the lost-focus binding of the box that had focus are written
+        /// to the document here; the setters skip unchanged values, so an edit stays one undo step.
         /// </summary>
         private void CommitPendingEdit(object sender, KeyboardFocusChangedEventArgs e)
         {

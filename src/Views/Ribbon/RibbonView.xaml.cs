@@ -2,6 +2,7 @@ using System.Windows.Controls.Ribbon;
 using System.Windows.Input;
 using System.Windows;
 using TValueApp.Infrastructure.Controls;
+using TValueApp.Desktop.ViewModels;
 using TValueApp.Desktop.ViewModels.Ribbon;
 
 namespace TValueApp.Desktop.Views.Ribbon
@@ -36,6 +37,14 @@ namespace TValueApp.Desktop.Views.Ribbon
       {
         base.OnPreviewMouseWheel(e);
       }
+    }
+
+    protected override void OnPreviewMouseLeftButtonDown(MouseButtonEventArgs e)
+    {
+      // A ribbon button takes no keyboard focus, so the box or grid cell outside the ribbon that
+      // has it is committed before the button's command runs. Focus inside the ribbon is left alone.
+      if (!IsKeyboardFocusWithin) ShellVM.CommitFocusedElement();
+      base.OnPreviewMouseLeftButtonDown(e);
     }
 
     private void GridControl_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
