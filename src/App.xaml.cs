@@ -203,12 +203,14 @@ namespace TValueApp.Desktop
             OSInfo = osDetails;
         }
         /// <summary>
-        /// Returns 32 when PROCESSOR_ARCHITECTURE is missing or starts with "x86"
+        /// Reads PROCESSOR_ARCHITEW6432, which only a 32-bit process on 64-bit Windows has, else
+        /// PROCESSOR_ARCHITECTURE. Returns 32 when that is missing or starts with "x86"
         /// (case-insensitive), and 64 for any other value.
         /// </summary>
         private int getOSArchitecture()
         {
             string pa =
+                    System.Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432") ??
                     System.Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
             return ((string.IsNullOrEmpty(pa) ||
                      String.Compare(pa, 0, "x86", 0, 3, true) == 0)
@@ -334,7 +336,7 @@ namespace TValueApp.Desktop
 
         /// <summary>
         /// Closes windows until one sets IsCancelShutdown, then gives focus back to the window that
-        /// was active.
+        /// was active, if one was.
         /// </summary>
         public static void CloseAllWindows()
         {
@@ -351,7 +353,7 @@ namespace TValueApp.Desktop
                     window.Close();
             }
 
-            if (IsCancelShutdown)
+            if (IsCancelShutdown && current != null)
             {
                 current.Focus();
             }

@@ -71,8 +71,8 @@ namespace TValueApp.Desktop
             File_Append (path, line);
 
             // Configuration and environment lookups catch their own exceptions and return a
-            // message. Other sections, such as printers and screens, can still throw out of this
-            // method.
+            // message. The printer section reports a missing printer; other sections, such as
+            // screens, can still throw out of this method.
             line = GetConfigurationInformation ();
             File_Append (path, line);
 
@@ -101,16 +101,17 @@ namespace TValueApp.Desktop
             path = Path.GetTempPath () + LOG_FILE;
 
             // This builds a fixed-width, sortable timestamp: a 4-digit year, 2-digit month, day,
-            // hour, minute and second, and 3-digit milliseconds. DateTime.Now is read once per
-            // field, so a rollover between reads can mix two instants.
+            // hour, minute and second, and 3-digit milliseconds. DateTime.Now is read once, so
+            // every field comes from the same instant.
+            DateTime now = DateTime.Now;
             timeStamp = string.Format ("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}.{6:000} ",
-                DateTime.Now.Year,
-                DateTime.Now.Month,
-                DateTime.Now.Day,
-                DateTime.Now.Hour,
-                DateTime.Now.Minute,
-                DateTime.Now.Second,
-                DateTime.Now.Millisecond);
+                now.Year,
+                now.Month,
+                now.Day,
+                now.Hour,
+                now.Minute,
+                now.Second,
+                now.Millisecond);
             // Every entry ends with CRLF, so each call is one line unless the message itself
             // contains line breaks.
             line = timeStamp + message + "\r\n";
@@ -701,10 +702,11 @@ namespace TValueApp.Desktop
             string info = "";
             info += "Printer Information:\r\n";
 
-            // The constructor returns the default printer's settings. With no printer installed,
-            // the properties read below can throw InvalidPrinterException.
+            // The constructor returns the default printer's settings. With no printer installed
+            // they are not valid, and the properties read below would throw
+            // InvalidPrinterException.
             settings = new PrinterSettings ();
-            if (settings == null)
+            if (settings == null || !settings.IsValid)
                 {
                 info = "    Unable to get Printer Information.\r\n\r\n";
                 return info;
@@ -882,6 +884,7 @@ namespace TValueApp.Desktop
             // A value that exists with empty data still counts as existing, because only null
             // means absent.
             object o = registryKey.GetValue (valueName);
+            registryKey.Close ();
             if (o == null)
                 {
                 return false;
@@ -905,6 +908,7 @@ namespace TValueApp.Desktop
                     if (registryKey != null)
                         {
                         o = registryKey.GetValue (valueName);
+                        registryKey.Close ();
                         if (o != null)
                             {
                             sValue = o.ToString ();
@@ -982,10 +986,13 @@ namespace TValueApp.Desktop
 
             Log ("TestFileOperations: path = " + filePath);
 
+            // The file calls are made directly, not through the retrying helpers that never
+            // throw, so that a failure reaches its catch below with its own message.
+
             // Write
             try
                 {
-                File_Append (filePath, line1);
+                File.AppendAllText (filePath, line1);
                 Log ("TestFileOperations: Write OK.");
                 }
             catch (Exception e)
@@ -998,7 +1005,7 @@ namespace TValueApp.Desktop
             // Read
             try
                 {
-                fileData = File_Read (filePath);
+                fileData = File.ReadAllText (filePath);
                 // The read-back is compared with line1 only. If the file remained from an earlier
                 // run, the data differs and the read is reported as incorrect.
                 if (fileData == line1)
@@ -1020,7 +1027,7 @@ namespace TValueApp.Desktop
             // Write Append
             try
                 {
-                File_Append (filePath, line2);
+                File.AppendAllText (filePath, line2);
                 Log ("TestFileOperations: Write Append OK.");
                 }
             catch (Exception e)
@@ -1033,7 +1040,7 @@ namespace TValueApp.Desktop
             // Delete
             try
                 {
-                File_Delete (filePath);
+                File.Delete (filePath);
                 Log ("TestFileOperations: Delete OK.\r\n");
                 }
             catch (Exception e)

@@ -60,6 +60,9 @@ namespace TValueApp.Desktop
 
             [DllImport("user32.dll", EntryPoint = "GetSysColorBrush")]
             internal static extern IntPtr GetSysColorBrush(int nIndex);
+
+            [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
+            internal static extern bool DeleteObject(IntPtr hObject);
         }
 
 
@@ -117,12 +120,14 @@ namespace TValueApp.Desktop
         /// Replaces the window class background brush with a light gray one, so areas exposed while
         /// resizing are painted gray by Windows before WPF draws them. Because this is a class
         /// setting, it also applies to other windows of the same class. EnsureHandle creates the
-        /// HWND if it does not exist yet.
+        /// HWND if it does not exist yet. The brush it replaces is deleted; a stock or system
+        /// brush ignores the call.
         /// </summary>
         void setBackgroundOnShellWinFixResize()
         {
             IntPtr hWnd = new WindowInteropHelper(this).EnsureHandle();
             IntPtr back = SetClassLong(hWnd, GCL_HBRBACKGROUND, NativeMethods.CreateSolidBrush((uint)ColorTranslator.ToWin32(System.Drawing.Color.LightGray)));
+            NativeMethods.DeleteObject(back);
         }
 
         /// <summary>
@@ -195,6 +200,7 @@ namespace TValueApp.Desktop
                 System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(_hWnd);
                 float dpiX = g.DpiX;
                 float dpiY = g.DpiY;
+                g.Dispose();
 
                 MARGINS margin;
                 // Margins are in device pixels, scaled from 96-DPI units. At 144 DPI, 5 * 1.5 =
@@ -206,6 +212,10 @@ namespace TValueApp.Desktop
                 margin.cyBottomHeight = Convert.ToInt32(5f * (dpiX / 96));
 
                 int rv = DwmExtendFrameIntoClientArea(_HwndSource.Handle, ref margin);
+                // With desktop composition off the call fails and the transparent client area
+                // would show black, so the window gets the same white background as below.
+                if (rv != 0)
+                    Application.Current.MainWindow.Background = System.Windows.Media.Brushes.White;
             }
             catch (System.DllNotFoundException ex)
             {
@@ -341,6 +351,7 @@ namespace TValueApp.Desktop
                 TVMessageBox _TVMessageBox = new TVMessageBox(null, myErrMsg);
                 _TVMessageBox.ShowDialog();
                 App.ShutDownApp();
+                return;
             }
             // Each type is registered with a ContainerControlledLifetimeManager, so one instance
             // is created per container. Views are registered under names so they can be resolved

@@ -40,7 +40,7 @@ namespace TValueApp.Desktop
         private void buttonHelp_Click(object sender, RoutedEventArgs e)
         {
             ProcessHelp();
-            System.Windows.Forms.Help.ShowHelp(null, "TValue.chm", System.Windows.Forms.HelpNavigator.TopicId, helpTopic);
+            System.Windows.Forms.Help.ShowHelp(null, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TValue.chm"), System.Windows.Forms.HelpNavigator.TopicId, helpTopic);
             Close();
         }
         private void buttonOK_Click(object sender, RoutedEventArgs e)

@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
 using System.IO;
+using System.Reflection;
+using TValueApp.Desktop;
 using TValueApp.Desktop.Properties;
 using TValueApp.Desktop.Utilities;
 using TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu;
@@ -17,6 +19,18 @@ namespace TValue.Tests
             // The provider names the file after its assembly; Logging and OptionsVM.ResetOptions
             // name "TValueApp.config" outright.
             Assert.Equal("TValueApp.config", new CustomProvider().GetSettingsFilename());
+        }
+
+        [Fact]
+        public void LogFile_PrinterSection_WithNoPrinterInstalled_SaysSoInsteadOfThrowing()
+        {
+            // Program.Main writes the log file first, outside any catch; this machine has no
+            // printer. The section is private to Logging, so it is reached by name.
+            MethodInfo section = typeof(Logging).GetMethod("GetPrinterInformation", BindingFlags.NonPublic | BindingFlags.Static);
+
+            string info = (string)section.Invoke(null, null);
+
+            Assert.Contains("Printer Information", info);
         }
 
         [Fact]

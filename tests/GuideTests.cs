@@ -53,12 +53,15 @@ namespace TValue.Tests
         {
             var guide = new AutoLoanGuide { LoanAmount = 25000, InterestRate = 4.5, LoanTerm = 5, StartDate = Start };
             TValueDocument doc = NewDocument();
+            // A default that dates the second event on the first does not reach the payments.
+            doc.CashFlowSettings.IsDefaultSecondEventDateSameAsFirst = true;
 
             guide.FillDocument(doc);
 
             var lines = doc.CashFlowMatrix.CashFlowLines;
             Assert.Equal("New Auto Loan", doc.CashFlowMatrix.Label);
             Assert.Equal(60, lines[1].Number);
+            Assert.Equal(Start.AddMonths(1), lines[1].Date);
             Assert.Equal(Payment(25000, 0.045 / 12, 60), lines[1].Amount, 0.011);
         }
 
@@ -67,6 +70,7 @@ namespace TValue.Tests
         {
             var guide = new CanadianMortgageGuide { LoanAmount = 300000, InterestRate = 5, LoanTerm = 25, StartDate = Start };
             TValueDocument doc = NewDocument();
+            doc.CashFlowSettings.IsDefaultSecondEventDateSameAsFirst = true;
 
             guide.FillDocument(doc);
 
@@ -82,6 +86,7 @@ namespace TValue.Tests
         {
             var guide = new CommercialLoanGuide { LoanAmount = 500000, InterestRate = 7.2, LoanTerm = 25, BalloonTerm = 5, StartDate = Start };
             TValueDocument doc = NewDocument();
+            doc.CashFlowSettings.IsDefaultSecondEventDateSameAsFirst = true;
 
             guide.FillDocument(doc);
 

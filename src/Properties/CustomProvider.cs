@@ -296,8 +296,9 @@ namespace TValueApp.Desktop.Properties
                     case SettingsSerializeAs.Xml:
                         if (setProp.SerializedValue != null)
                         {
-                            node.InnerXml = setProp.SerializedValue.ToString().Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
-                            node.InnerXml = setProp.SerializedValue.ToString().Replace("<?xml version=\"1.0\" encoding=\"utf-16\"?>", "");
+                            // Both declarations are taken out, as element content may hold neither.
+                            string xml = setProp.SerializedValue.ToString().Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
+                            node.InnerXml = xml.Replace("<?xml version=\"1.0\" encoding=\"utf-16\"?>", "");
                         }
                         else
                             node.InnerXml = null;
@@ -331,8 +332,8 @@ namespace TValueApp.Desktop.Properties
                     case SettingsSerializeAs.Xml:
                         if (setProp.SerializedValue != null)
                         {
-                            valueNode.InnerXml = setProp.SerializedValue.ToString().Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
-                            valueNode.InnerXml = setProp.SerializedValue.ToString().Replace("<?xml version=\"1.0\" encoding=\"utf-16\"?>", "");
+                            string xml = setProp.SerializedValue.ToString().Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
+                            valueNode.InnerXml = xml.Replace("<?xml version=\"1.0\" encoding=\"utf-16\"?>", "");
                         }
                         break;
                 }

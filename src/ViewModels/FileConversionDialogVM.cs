@@ -87,13 +87,24 @@ namespace TValueApp.Desktop.ViewModels
         }
 
         /// <summary>
-        /// Unlike SaveTV6, this writes without checking whether the target file exists and keeps
-        /// the TV5 extension afterwards.
+        /// Keeps the TV5 extension afterwards. Another file of the same name is replaced only when
+        /// the user agrees, as in SaveTV6; a document that is a TV5 file is saved over itself.
         /// </summary>
         private void SaveTV5(object arg)
         {
+            var originalExt = ParentDocument.FileExtension;
             ParentDocument.FileExtension = "TV5";
+            if (originalExt != "TV5" && System.IO.File.Exists(ParentDocument.FullPath) && !IsReplaceConfirmed())
+            {
+                ParentDocument.FileExtension = originalExt;
+                return;
+            }
             ParentDocument.Save(ParentDocument.FullPath);
+        }
+
+        private bool IsReplaceConfirmed()
+        {
+            return TVSMessageBox.Show(String.Format("\"{0}\" already exists.  Do you want to replace it?", ParentDocument.FullPath), "Saving", System.Windows.MessageBoxButton.YesNoCancel) == MessageBoxResult.Yes;
         }
 
         public TValueDocument ParentDocument

@@ -563,8 +563,9 @@ namespace TValueApp.Desktop.ViewModels
                     if (ParentDocument.CanSave(ParentDocument.FullPath, out errorMessage))
                     {
                         // Older formats are never overwritten silently. The user is offered a
-                        // conversion instead, and the method still reports success even though
-                        // nothing has been written yet.
+                        // conversion instead; the dialog is modal, so the save succeeded only if
+                        // the document is no longer dirty (a cancelled conversion keeps a close
+                        // from losing the changes).
                         if (ParentDocument.FileExtension != "TV6")
                         {
                             string msg = @"Your current file type is set to an older version.  Would you like to convert this file to TV6?";
@@ -574,7 +575,7 @@ namespace TValueApp.Desktop.ViewModels
                         {
                             ParentDocument.Save(ParentDocument.FullPath);
                         }
-                        success = true;
+                        success = !ParentDocument.IsDirty;
                     }
                     else
                     {
@@ -1016,6 +1017,8 @@ namespace TValueApp.Desktop.ViewModels
         private void ResetParentDocument(string caller)
         {
             RaisePropertyChanged(string.Empty);
+            // Taken off first, so that a reload of the same document keeps one handler.
+            ParentDocument.UndoRedoManager.PropertyChanged -= new PropertyChangedEventHandler(UndoRedoManager_PropertyChanged);
             ParentDocument.UndoRedoManager.PropertyChanged += new PropertyChangedEventHandler(UndoRedoManager_PropertyChanged);
         }
 

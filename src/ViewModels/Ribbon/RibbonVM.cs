@@ -80,9 +80,9 @@ namespace TValueApp.Desktop.ViewModels.Ribbon
         /// <param name="arg">The argument.</param>
         private void HelpHandler(object arg) {
             Debug.WriteLine("B-Help.ShowHelp(null, \"TValue.chm\")");
-            // A relative name, so the help file is looked up from the process's current directory;
-            // with a null parent the help window is not owned by the main window.
-            Help.ShowHelp(null, "TValue.chm");
+            // The help file lies beside the program, whatever the current directory is; with a
+            // null parent the help window is not owned by the main window.
+            Help.ShowHelp(null, System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "TValue.chm"));
         }
     }
 }

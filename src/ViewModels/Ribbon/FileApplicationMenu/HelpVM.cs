@@ -63,9 +63,8 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
         /// </summary>
         private void HelpHandler(object arg)
         {
-            // A null parent with a relative file name means the help file is resolved against the
-            // current working directory.
-            System.Windows.Forms.Help.ShowHelp(null, "TValue.chm");
+            // The help file lies beside the program, whatever the current working directory is.
+            System.Windows.Forms.Help.ShowHelp(null, System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TValue.chm"));
         }
         
         /// <summary>

@@ -858,6 +858,8 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 
             RaisePropertyChanged("");
 
+            // Taken off first, so that repeated resets keep one handler.
+            (TValueApp.Desktop.Properties.Settings.Default).PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(Default_PropertyChanged);
             (TValueApp.Desktop.Properties.Settings.Default).PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(Default_PropertyChanged);
         }
 
@@ -880,9 +882,10 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     int temp = iEv.Last().GroupID;
 
                     // The loop walks backwards so each insert does not move the items still to be
-                    // visited. It stops at index 1, so no null ever comes first. For example,
-                    // group IDs [1,1,2,3] become [1,1,null,2,null,3].
-                    for (int i = iEv.Count - 1; i > 0; i--)
+                    // visited. It goes down to index 0, and a null only ever goes after an item,
+                    // so none comes first. For example, group IDs [1,1,2,3] become
+                    // [1,1,null,2,null,3], and [1,2,2] become [1,null,2,2].
+                    for (int i = iEv.Count - 1; i >= 0; i--)
                     {
                         if (temp != iEv[i].GroupID)
                         {

@@ -76,24 +76,30 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     if (isDirectoryCreated)
                         ParentDocument.DirectoryName = Path.GetTempPath();
 
-                    Logging.Log("SendToVM.cs, SendDocAsAttachment, ParentDocument.DirectoryName=" + ParentDocument.DirectoryName);
-                    Logging.Log("SendToVM.cs, SendDocAsAttachment, ParentDocument.FullPath=" + ParentDocument.FullPath);
-                    // Saving first makes the attachment match what is on screen, including unsaved
-                    // edits.
-                    ParentDocument.Save();
-                    Logging.Log("SendToVM.cs, SendDocAsAttachment, Save finished.");
-                    MapiMailMessage mapiMailMessage =
-                        new MapiMailMessage("TValue File: " + ParentDocument.CashFlowMatrix.Label, body);
-                    mapiMailMessage.Files.Add(ParentDocument.FullPath);
-                    // Blocks until the mail dialog closes, so the temp file must not be deleted
-                    // before this returns.
-                    mapiMailMessage.ShowDialog();
+                    // The location is put back in the finally block, also when the save or the mail
+                    // fails, so that later saves do not land in the temp folder.
+                    try {
+                        Logging.Log("SendToVM.cs, SendDocAsAttachment, ParentDocument.DirectoryName=" + ParentDocument.DirectoryName);
+                        Logging.Log("SendToVM.cs, SendDocAsAttachment, ParentDocument.FullPath=" + ParentDocument.FullPath);
+                        // Saving first makes the attachment match what is on screen, including unsaved
+                        // edits.
+                        ParentDocument.Save();
+                        Logging.Log("SendToVM.cs, SendDocAsAttachment, Save finished.");
+                        MapiMailMessage mapiMailMessage =
+                            new MapiMailMessage("TValue File: " + ParentDocument.CashFlowMatrix.Label, body);
+                        mapiMailMessage.Files.Add(ParentDocument.FullPath);
+                        // Blocks until the mail dialog closes, so the temp file must not be deleted
+                        // before this returns.
+                        mapiMailMessage.ShowDialog();
                     
-                    // Only the temp copy is deleted; a document that already had a folder keeps
-                    // its saved file.
-                    if (isDirectoryCreated)
-                        File.Delete(ParentDocument.FullPath);
-                    ParentDocument.DirectoryName = originalDirectoryName;
+                        // Only the temp copy is deleted; a document that already had a folder keeps
+                        // its saved file.
+                        if (isDirectoryCreated)
+                            File.Delete(ParentDocument.FullPath);
+                    }
+                    finally {
+                        ParentDocument.DirectoryName = originalDirectoryName;
+                    }
                     // Marked dirty so the user is still prompted to save the document to a real
                     // location.
                     ParentDocument.IsDirty = true;
@@ -114,32 +120,36 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     // The PDF always goes to the temp folder under the document's name, e.g.
                     // "Loan.tv6" becomes "<temp>\Loan.pdf", so the user's folder is never touched.
                     ParentDocument.DirectoryName = Path.GetTempPath();
-                    String pdfPath = Path.ChangeExtension(ParentDocument.FullPath, ".pdf");
-                    // The report reads from the schedule, so a changed cash flow must be
-                    // recalculated first or the PDF shows stale figures.
-                    if (ParentDocument.CashFlowMatrix.IsDirty)
-                        ParentDocument.AmortizationSchedule.GenerateSchedule();
-                    Logging.Log("SendToVM.cs, SendPDFAsAttachment, pdfPath=" + pdfPath);
-                    using (MemoryStream memoryStream = AmortizationReport.ExportReportStream(ReportExportType.PDF)) {
-                        // OpenOrCreate does not truncate; a longer leftover file with the same
-                        // name would keep its tail after the new bytes.
-                        using (FileStream fileStream = new FileStream(pdfPath, FileMode.OpenOrCreate)) {
+                    try {
+                        String pdfPath = Path.ChangeExtension(ParentDocument.FullPath, ".pdf");
+                        // The report reads from the schedule, so a changed cash flow must be
+                        // recalculated first or the PDF shows stale figures.
+                        if (ParentDocument.CashFlowMatrix.IsDirty)
+                            ParentDocument.AmortizationSchedule.GenerateSchedule();
+                        Logging.Log("SendToVM.cs, SendPDFAsAttachment, pdfPath=" + pdfPath);
+                        using (MemoryStream memoryStream = AmortizationReport.ExportReportStream(ReportExportType.PDF)) {
+                            // Create truncates, so a longer leftover file with the same name keeps
+                            // no tail after the new bytes.
+                            using (FileStream fileStream = new FileStream(pdfPath, FileMode.Create)) {
 
-                            // The export stream may be left positioned at its end; rewinding makes
-                            // sure the whole report is written.
-                            memoryStream.Position = 0;
-                            memoryStream.WriteTo(fileStream);
+                                // The export stream may be left positioned at its end; rewinding makes
+                                // sure the whole report is written.
+                                memoryStream.Position = 0;
+                                memoryStream.WriteTo(fileStream);
+                            }
                         }
+                        Logging.Log("SendToVM.cs, SendPDFAsAttachment, WriteTo finished.");
+                        MapiMailMessage mapiMailMessage =
+                            new MapiMailMessage("TValue Amortization Report: " + ParentDocument.CashFlowMatrix.Label, body);
+                        mapiMailMessage.Files.Add(pdfPath);
+                        mapiMailMessage.ShowDialog();
+                        // If anything above throws, this delete is skipped; the finally block still
+                        // puts the document's folder back.
+                        File.Delete(pdfPath);
                     }
-                    Logging.Log("SendToVM.cs, SendPDFAsAttachment, WriteTo finished.");
-                    MapiMailMessage mapiMailMessage =
-                        new MapiMailMessage("TValue Amortization Report: " + ParentDocument.CashFlowMatrix.Label, body);
-                    mapiMailMessage.Files.Add(pdfPath);
-                    mapiMailMessage.ShowDialog();
-                    // If anything above throws, this delete and the path restore are skipped and
-                    // the document keeps pointing at the temp folder.
-                    File.Delete(pdfPath);
-                    ParentDocument.DirectoryName = originalDirectoryName;
+                    finally {
+                        ParentDocument.DirectoryName = originalDirectoryName;
+                    }
                     ParentDocument.IsDirty = true;
                 }
                 Logging.Log("SendToVM.cs, SendPDFAsAttachment finished.\r\n");

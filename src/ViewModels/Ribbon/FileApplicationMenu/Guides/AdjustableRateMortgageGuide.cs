@@ -75,7 +75,10 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
 
                 // With no adjustable period left the fixed-rate schedule is final.
                 if (armType >= loanTerm)
+                {
+                    newDoc.UndoRedoManager.Clear();
                     return;
+                }
 
                 // Cut back to the fixed period once the full-term payment is known; e.g. a 5/30
                 // loan keeps 60 payments.

@@ -40,6 +40,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                 newDoc.ComputeSettings.ComputeMethod = TVComputeMethod.Normal;
                 newDoc.ComputeSettings.DateCountMethod = TVDateCountMethod.Normal;
                 newDoc.ComputeSettings.YearLength = TVYearLength.Y365;
+                newDoc.CashFlowSettings.IsDefaultSecondEventDateSameAsFirst = false;
 
                 //Loan
                 CashFlowLine cfl_loan = newDoc.CashFlowMatrix.CashFlowLines.Add();

@@ -45,6 +45,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                 newDoc.ComputeSettings.ComputeMethod = TVComputeMethod.Canadian;
                 newDoc.ComputeSettings.CanadianYearBasis = TVCanadianYearBasis.CanadianSemiannualBasis;
                 newDoc.ComputeSettings.CanadianOddDays = TVCanadianOddDays.OddDayStraight;
+                newDoc.CashFlowSettings.IsDefaultSecondEventDateSameAsFirst = false;
 
                 //Loan
                 CashFlowLine cfl_loan = newDoc.CashFlowMatrix.CashFlowLines.Add();

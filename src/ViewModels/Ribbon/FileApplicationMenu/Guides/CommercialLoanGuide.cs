@@ -63,6 +63,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                 newDoc.ComputeSettings.ComputeMethod = TVComputeMethod.Normal;
                 newDoc.ComputeSettings.DateCountMethod = TVDateCountMethod.Normal;
                 newDoc.ComputeSettings.YearLength = TVYearLength.Y360;
+                newDoc.CashFlowSettings.IsDefaultSecondEventDateSameAsFirst = false;
 
                 // Add in the loan cash flow
                 EllaLinSoftware.TValue6Engine.CashFlowLine cfl = newDoc.CashFlowMatrix.CashFlowLines.Add();

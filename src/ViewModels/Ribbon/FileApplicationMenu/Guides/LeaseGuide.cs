@@ -74,6 +74,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                 newDoc.ComputeSettings.ComputeMethod = TVComputeMethod.Normal;
                 newDoc.ComputeSettings.DateCountMethod = TVDateCountMethod.Normal;
                 newDoc.ComputeSettings.YearLength = TVYearLength.Y365;
+                newDoc.CashFlowSettings.IsDefaultSecondEventDateSameAsFirst = false;
 
                 // Add in the lease cash flow
                 EllaLinSoftware.TValue6Engine.CashFlowLine cfl = newDoc.CashFlowMatrix.CashFlowLines.Add();
