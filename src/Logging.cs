@@ -595,13 +595,13 @@ namespace TValueApp.Desktop
             info += "\r\n";
 
             // Determine if currency and number values are consistent.
-            string s1 = "";
+            string notes = "";
             // Amounts typed as currency are parsed with number rules in some paths, so a mismatch
             // here explains input being read wrongly. Lengths are compared first so that the
             // per-character loop cannot index past the shorter string.
             if (currentCulture.NumberFormat.CurrencyGroupSeparator.Length != currentCulture.NumberFormat.NumberGroupSeparator.Length)
                 {
-                s1 += "    Note: CurrencyGroupSeparator and NumberGroupSeparator have different lengths.\r\n";
+                notes += "    Note: CurrencyGroupSeparator and NumberGroupSeparator have different lengths.\r\n";
                 }
             else
                 {
@@ -611,14 +611,14 @@ namespace TValueApp.Desktop
                     // produces two identical lines.
                     if (currentCulture.NumberFormat.CurrencyGroupSeparator[n] != currentCulture.NumberFormat.NumberGroupSeparator[n])
                         {
-                        s1 += "    Note: CurrencyGroupSeparator and NumberGroupSeparator are not equal.\r\n";
+                        notes += "    Note: CurrencyGroupSeparator and NumberGroupSeparator are not equal.\r\n";
                         }
                     }
                 }
 
             if (currentCulture.NumberFormat.CurrencyDecimalSeparator.Length != currentCulture.NumberFormat.NumberDecimalSeparator.Length)
                 {
-                s1 += "    Note: CurrencyDecimalSeparator and NumberDecimalSeparator have different lengths.\r\n";
+                notes += "    Note: CurrencyDecimalSeparator and NumberDecimalSeparator have different lengths.\r\n";
                 }
             else
                 {
@@ -626,18 +626,18 @@ namespace TValueApp.Desktop
                     {
                     if (currentCulture.NumberFormat.CurrencyDecimalSeparator[n] != currentCulture.NumberFormat.NumberDecimalSeparator[n])
                         {
-                        s1 += "    Note: CurrencyDecimalSeparator and NumberDecimalSeparator are not equal.\r\n";
+                        notes += "    Note: CurrencyDecimalSeparator and NumberDecimalSeparator are not equal.\r\n";
                         }
                     }
                 }
 
-            // An empty s1 means no mismatch was found in either pair.
-            if (s1 == "")
+            // Empty notes mean no mismatch was found in either pair.
+            if (notes == "")
                 {
-                s1 = "    Currency and Number values for Group Separators and Decimal Separators are consistent.\r\n";
+                notes = "    Currency and Number values for Group Separators and Decimal Separators are consistent.\r\n";
                 }
 
-            info += s1 + "\r\n";
+            info += notes + "\r\n";
             return info;
             }
 

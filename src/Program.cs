@@ -54,8 +54,8 @@ namespace TValueApp.Desktop
                 dllName = string.Format("{0}\\{1}", assemblyName.CultureInfo, dllName);
             }
 
-            string path = String.Format("Program.cs, OnResolveAssembly, path='{0}'", dllName);
-            Logging.Log(path);
+            string msg = String.Format("Program.cs, OnResolveAssembly, path='{0}'", dllName);
+            Logging.Log(msg);
 
             using (Stream resFilestream = thisAssembly.GetManifestResourceStream(dllName))
             {

@@ -151,7 +151,7 @@ namespace TValueApp.Desktop
         /// </summary>
         private void ehDragOver(object sender, DragEventArgs args)
         {
-            if (IsTValueFile(args) != null && Path.GetExtension(IsTValueFile(args)).ToUpper().StartsWith(".TV"))
+            if (GetDroppedFile(args) != null && Path.GetExtension(GetDroppedFile(args)).ToUpper().StartsWith(".TV"))
             {
                 args.Effects = DragDropEffects.Copy;
             }
@@ -162,7 +162,7 @@ namespace TValueApp.Desktop
 
         private void ehDrop(object sender, DragEventArgs args)
         {
-            string filename = IsTValueFile(args);
+            string filename = GetDroppedFile(args);
             if (filename == null)
                 return;
             viewmodel.OpenFileBase(filename);
@@ -173,7 +173,7 @@ namespace TValueApp.Desktop
         /// Only the first path of a multi-file drop is considered. Returns null when the data is
         /// not a file drop or the first file does not exist.
         /// </summary>
-        private string IsTValueFile(DragEventArgs args)
+        private string GetDroppedFile(DragEventArgs args)
         {
             if (args.Data.GetDataPresent(DataFormats.FileDrop, true) == true)
             {

@@ -112,7 +112,7 @@ namespace TValue.Tests
         [Theory]
         [InlineData(TVYearLength.Y365, 365)]
         [InlineData(TVYearLength.Y360, 360)]
-        public void NormalMethodGivesOddDaysSimpleInterestOverTheYearLength(TVYearLength yearLength, double days)
+        public void NormalMethodGivesOddDaysSimpleInterestOverTheYearLength(TVYearLength yearLength, double daysInYear)
         {
             // Jan 1 to Feb 16 is one whole month and 15 odd days.
             TValueDocument doc = NewDocument(12);
@@ -122,7 +122,7 @@ namespace TValue.Tests
 
             doc.Calculate();
 
-            Assert.Equal(10000 * 1.01 * (1 + 0.12 * 15 / days), payment.Amount, 2);
+            Assert.Equal(10000 * 1.01 * (1 + 0.12 * 15 / daysInYear), payment.Amount, 2);
         }
 
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace TValue.Tests
 {
-    /// <summary>The document rules the jobs rest on: line defaults, edits, undo and the files.</summary>
+    /// <summary>The document rules: line defaults, edits, undo and the files.</summary>
     [Collection("Workspace")]
     public class EngineDocumentTests : WorkspaceTest
     {

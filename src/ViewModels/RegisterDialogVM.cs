@@ -37,14 +37,14 @@ namespace TValueApp.Desktop.ViewModels
             // model; accepted keys do not count.
             if (tryCount < 3)
             {
-                var string_arg = arg as System.String;
+                var keyFile = arg as System.String;
 
                 // A return value of 0 means the key was accepted; any other value counts as a
                 // failed try.
-                if (Workspace.SingletonInstance.UpdateKeyFile(string_arg) == 0)
+                if (Workspace.SingletonInstance.UpdateKeyFile(keyFile) == 0)
                 {
                     Status = "Key Accepted";
-                    var trueResult = TVSMessageBox.Show("Your registration will activate the next time you run the program.", "Shutting Down", MessageBoxButton.OK);
+                    var result = TVSMessageBox.Show("Your registration will activate the next time you run the program.", "Shutting Down", MessageBoxButton.OK);
                 }
                 else
                 {

@@ -1128,9 +1128,9 @@ namespace TValueApp.Desktop.ViewModels
                 // step by the ribbon's own tab bindings.
                 if (value)
                 {
-                    Uri AmortizationScheduleView = new Uri("CashFlowMatrixView", UriKind.Relative);
+                    Uri cashFlowMatrixView = new Uri("CashFlowMatrixView", UriKind.Relative);
                     CommitFocusedElement();
-                    regionManager.RequestNavigate("WorkspaceRegion", AmortizationScheduleView);
+                    regionManager.RequestNavigate("WorkspaceRegion", cashFlowMatrixView);
                 }
                 isConfigurationTabSelected = value;
                 RaisePropertyChanged("IsConfigurationTabSelected");
@@ -1147,9 +1147,9 @@ namespace TValueApp.Desktop.ViewModels
             {
                 if (value)
                 {
-                    Uri AmortizationScheduleView = new Uri("AprInfoReportView", UriKind.Relative);
+                    Uri aprInfoReportView = new Uri("AprInfoReportView", UriKind.Relative);
                     CommitFocusedElement();
-                    regionManager.RequestNavigate("WorkspaceRegion", AmortizationScheduleView);
+                    regionManager.RequestNavigate("WorkspaceRegion", aprInfoReportView);
                 }
                 isAprInfoTabSelected = value;
                 RaisePropertyChanged("IsAprInfoTabSelected");
@@ -1207,13 +1207,13 @@ namespace TValueApp.Desktop.ViewModels
             {
                 if (value)
                 {
-                    Uri homeView = new Uri("FileApplicationMenuView", UriKind.Relative);
+                    Uri fileApplicationMenuView = new Uri("FileApplicationMenuView", UriKind.Relative);
                     CommitFocusedElement();
                     // The active window is captured before navigation and focused again
                     // afterwards, so the keyboard stays on this shell while the file menu view is
                     // shown. SingleOrDefault throws if more than one window reports itself active.
                     Window win = Application.Current.Windows.OfType<Window>().SingleOrDefault(x => x.IsActive);
-                    regionManager.RequestNavigate("WorkspaceRegion", homeView);
+                    regionManager.RequestNavigate("WorkspaceRegion", fileApplicationMenuView);
                     if (win != null)
                     {
                         win.Focus();

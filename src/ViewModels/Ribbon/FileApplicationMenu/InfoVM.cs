@@ -216,11 +216,11 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                 Debug.WriteLine("Entering GroupName::get()");
 
                 string sGroupName = defaultGroupName;
-                var cflines = this.tvalueEngineService.MyParentDocument.CashFlowMatrix.CashFlowLines.Count;
+                var lineCount = this.tvalueEngineService.MyParentDocument.CashFlowMatrix.CashFlowLines.Count;
 
                 // Needs at least two lines, because the second line's event is read. With fewer,
                 // the default text is returned.
-                if (cflines >= 2)
+                if (lineCount >= 2)
                 {
                     var index = this.tvalueEngineService.MyParentDocument.CashFlowMatrix.CashFlowLines[1].CustomEvent.GroupID;
 

@@ -611,14 +611,14 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
         /// </summary>
         private void ResetOptions(object arg)
         {
-            string val = "Warning";
+            string caption = "Warning";
             string msg = "Resetting defaults will close the TValue application. Are you sure you want to continue?";
 
             MessageBoxButton buttons = MessageBoxButton.YesNo;
 
             MessageBoxImage image = MessageBoxImage.Exclamation;
 
-            switch (TVSMessageBox.Show(msg, val, buttons, image))
+            switch (TVSMessageBox.Show(msg, caption, buttons, image))
             {
                 case MessageBoxResult.Yes:
                     App.CloseAllWindows();
@@ -639,31 +639,31 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                                                               @"\EllaLin Software\TValue 6\TValue6.wks");
 
                         // convert the string array to an arraylist so we can use the RemoveRange method
-                        ArrayList x = new ArrayList(contents);
+                        ArrayList lines = new ArrayList(contents);
 
                         // The workspace file is scanned for a "Groups: N" header and an "Events:
                         // N" header. Each header is followed by N entry lines, so a block spans N
                         // + 1 lines counting the header.
                         int lineCount = 0;
-                        int index1 = 0;
-                        int index2 = 0;
-                        int count1 = 0;
-                        int count2 = 0;
+                        int groupsIndex = 0;
+                        int eventsIndex = 0;
+                        int groupsCount = 0;
+                        int eventsCount = 0;
                         foreach (String item in contents) // contents is filled with each line in the file
                         {
 
                             if (item.StartsWith("Groups:"))
                             {
-                                index1 = lineCount;
+                                groupsIndex = lineCount;
                                 // The count is the text after "Groups: ". int.Parse throws if that
                                 // text is not a plain integer.
-                                count1 = int.Parse(item.Replace("Groups: ", string.Empty));
+                                groupsCount = int.Parse(item.Replace("Groups: ", string.Empty));
                             }
 
                             if (item.StartsWith("Events:"))
                             {
-                                index2 = lineCount;
-                                count2 = int.Parse(item.Replace("Events: ", string.Empty));
+                                eventsIndex = lineCount;
+                                eventsCount = int.Parse(item.Replace("Events: ", string.Empty));
                             }
 
                             lineCount++;
@@ -675,10 +675,10 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                         // 10 (count 4), lines 10–14 are dropped first and lines 3–5 second. An
                         // index of 0 means no header was found, so a header on the very first line
                         // is never removed.
-                        if (index2 != 0) x.RemoveRange(index2, count2 + 1);
-                        if (index1 != 0) x.RemoveRange(index1, count1 + 1);
+                        if (eventsIndex != 0) lines.RemoveRange(eventsIndex, eventsCount + 1);
+                        if (groupsIndex != 0) lines.RemoveRange(groupsIndex, groupsCount + 1);
 
-                        contents = (string[])x.ToArray(typeof(string));
+                        contents = (string[])lines.ToArray(typeof(string));
 
                         File.WriteAllLines(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) +
                                                               @"\EllaLin Software\TValue 6\TValue6.wks", contents);
@@ -788,11 +788,11 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     string source = string.Format("OptionsVM.cs, SaveEvents");
                     Logging.LogException(ex, source);
 
-                    string val = "Error";
+                    string caption = "Error";
                     string msg = string.Format("Cannot set defaults: {0} Would you like to change the default compute method to normal?", ex.Message);
                     MessageBoxButton buttons = MessageBoxButton.YesNo;
                     MessageBoxImage image = MessageBoxImage.Exclamation;
-                    switch (TVSMessageBox.Show(msg, val, buttons, image))
+                    switch (TVSMessageBox.Show(msg, caption, buttons, image))
                     {
                         case MessageBoxResult.Yes:
                             // The compute method is stored before the retry, since the earlier
@@ -868,37 +868,37 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
         {
             get
             {
-                var ev = ParentDocument.CashFlowSettings.CustomEvents
+                var events = ParentDocument.CashFlowSettings.CustomEvents
                     .OrderBy(i => i.GroupID)
                     .ThenBy(k => k.BaseType)
                     .ThenBy(n => n.ID)
                     .Where(e => e.GroupID != 0)
                     .Where(e => ParentDocument.CashFlowSettings.CustomEventGroups.GetEventGroupByID(e.GroupID).Include == true);
 
-                ObservableCollection<CustomEvent> iEv = new ObservableCollection<CustomEvent>(ev);
+                ObservableCollection<CustomEvent> includedEvents = new ObservableCollection<CustomEvent>(events);
 
-                if(iEv.Count > 0)
+                if(includedEvents.Count > 0)
                 {
-                    int temp = iEv.Last().GroupID;
+                    int groupID = includedEvents.Last().GroupID;
 
                     // The loop walks backwards so each insert does not move the items still to be
                     // visited. It goes down to index 0, and a null only ever goes after an item,
                     // so none comes first. For example, group IDs [1,1,2,3] become
                     // [1,1,null,2,null,3], and [1,2,2] become [1,null,2,2].
-                    for (int i = iEv.Count - 1; i >= 0; i--)
+                    for (int i = includedEvents.Count - 1; i >= 0; i--)
                     {
-                        if (temp != iEv[i].GroupID)
+                        if (groupID != includedEvents[i].GroupID)
                         {
-                            temp = iEv[i].GroupID;
+                            groupID = includedEvents[i].GroupID;
                             // The null goes after position i, that is, between the last event of
                             // the lower group and the first event of the higher group that was
                             // tracked until now.
-                            iEv.Insert(i + 1, null);
+                            includedEvents.Insert(i + 1, null);
                         }
                     }
                 }
 
-                return iEv;
+                return includedEvents;
             }
         }
 
@@ -929,9 +929,9 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                             string source = string.Format("OptionsVM.cs, CFSettings_DefaultEvent");
                             Logging.LogException(ex, source);
 
-                            string caption = string.Format("Cannot set defaults: {0}", ex.Message);
+                            string msg = string.Format("Cannot set defaults: {0}", ex.Message);
                             MessageBoxResult result =
-                                TVSMessageBox.Show(caption, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                TVSMessageBox.Show(msg, "Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             return;
                         }
                     }

@@ -229,16 +229,16 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 				{
 					// Opens the system add-printer wizard and blocks this thread until it closes,
 					// so the UI stays unresponsive meanwhile.
-					var pInfo = new Process();
+					var process = new Process();
 
-					pInfo.StartInfo.CreateNoWindow = true;
-					pInfo.StartInfo.UseShellExecute = true;
-					pInfo.EnableRaisingEvents = true;
-					pInfo.StartInfo.FileName = "rundll32.exe";
-					pInfo.StartInfo.Arguments = "printui.dll,PrintUIEntry /il";
-					pInfo.Start();
-					pInfo.WaitForExit();
-					pInfo.Close();
+					process.StartInfo.CreateNoWindow = true;
+					process.StartInfo.UseShellExecute = true;
+					process.EnableRaisingEvents = true;
+					process.StartInfo.FileName = "rundll32.exe";
+					process.StartInfo.Arguments = "printui.dll,PrintUIEntry /il";
+					process.Start();
+					process.WaitForExit();
+					process.Close();
 				}
 			}
 		}

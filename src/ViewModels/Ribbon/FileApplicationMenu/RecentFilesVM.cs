@@ -35,7 +35,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 
 		private void Add(string filePath, string fileName)
 		{
-			int recentFileCount = 50; // Maximum count of list = 50
+			int maxRecentFiles = 50; // Maximum count of list = 50
 			var oldFile =
 				Settings.Default.RecentFiles.FirstOrDefault(p => p.FileName == fileName && p.FilePath == filePath);
 
@@ -62,7 +62,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 
 			// Example: 52 entries give an overflow of 2, so the two oldest unpinned entries are
 			// removed.
-			int fileOverflow = Settings.Default.RecentFiles.Count - recentFileCount;
+			int fileOverflow = Settings.Default.RecentFiles.Count - maxRecentFiles;
 
 			if (fileOverflow > 0)
 			{

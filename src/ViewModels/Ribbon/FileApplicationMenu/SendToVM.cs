@@ -69,11 +69,11 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     // 2. Send document with message.
                     // 3. Delete the temp copy.
                     // 4. Restore original save path.
-                    bool isDirectoryCreated = this.ParentDocument.DirectoryName == String.Empty;
+                    bool isSavedToTemp = this.ParentDocument.DirectoryName == String.Empty;
                     // Kept so the save location can be put back after the send; saving to the temp
                     // folder moves the document only for this call.
                     var originalDirectoryName = ParentDocument.DirectoryName;
-                    if (isDirectoryCreated)
+                    if (isSavedToTemp)
                         ParentDocument.DirectoryName = Path.GetTempPath();
 
                     // The location is put back in the finally block, also when the save or the mail
@@ -94,7 +94,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     
                         // Only the temp copy is deleted; a document that already had a folder keeps
                         // its saved file.
-                        if (isDirectoryCreated)
+                        if (isSavedToTemp)
                             File.Delete(ParentDocument.FullPath);
                     }
                     finally {

@@ -363,9 +363,9 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
             {
                 if(win is Shell)
                 {
-                    Shell parentDoc = win as Shell;
-                    parentDoc.Activate();
-                    parentDoc.viewmodel.TValueEngineService.MyWorkspace.RefreshDocumentWorkspace(parentDoc.viewmodel.ParentDocument);
+                    Shell shell = win as Shell;
+                    shell.Activate();
+                    shell.viewmodel.TValueEngineService.MyWorkspace.RefreshDocumentWorkspace(shell.viewmodel.ParentDocument);
                 }
             }
             // The main window is activated last, so it ends up in front after the shells.

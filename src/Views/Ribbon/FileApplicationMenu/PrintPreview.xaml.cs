@@ -117,10 +117,10 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
       scrollViewer.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
       scaleTransform.ScaleX = e.NewValue;
       scaleTransform.ScaleY = e.NewValue;
-      Point centePoint = new Point(scrollViewer.ViewportWidth / 2, scrollViewer.ViewportHeight / 2);
+      Point centerPoint = new Point(scrollViewer.ViewportWidth / 2, scrollViewer.ViewportHeight / 2);
       // Taken after the scale is set but before layout has run, so this is the center point under
       // the old extent.
-      lastCenterPositionOnTarget = scrollViewer.TranslatePoint(centePoint, grid);
+      lastCenterPositionOnTarget = scrollViewer.TranslatePoint(centerPoint, grid);
     }
 
     private void OnScrollViewerScrollChanged(object sender, ScrollChangedEventArgs e)

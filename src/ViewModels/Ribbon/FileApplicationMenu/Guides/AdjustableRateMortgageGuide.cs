@@ -102,8 +102,8 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
                     CashFlowLine cfl_rc = newDoc.CashFlowMatrix.CashFlowLines.Add();
                     // The new line follows the previous payment series, so the rate change is
                     // dated at that series' end.
-                    var index_loan = newDoc.CashFlowMatrix.CashFlowLines.IndexOf(cfl_rc) - 1;
-                    cfl_rc.Date = newDoc.CashFlowMatrix.CashFlowLines[index_loan].EndDate;
+                    var index_pmt = newDoc.CashFlowMatrix.CashFlowLines.IndexOf(cfl_rc) - 1;
+                    cfl_rc.Date = newDoc.CashFlowMatrix.CashFlowLines[index_pmt].EndDate;
                     cfl_rc.CustomEvent = newDoc.CashFlowSettings.CustomEvents.GetEventByName(PredefinedCustomEventNames.RateChange);
                     cfl_rc.NominalAnnualRate = currentInterestRate;
                     cfl_rc.Number = 1;

@@ -42,10 +42,10 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
             if (newDoc != null)
             {
                 // Show Loans and Loan Payments in the first event group
-                EllaLinSoftware.TValue6Engine.CustomEventGroup corg = newDoc.CashFlowSettings.CustomEventGroups.GetEventGroupByName(PredefinedCustomGroupNames.LoanAndPayments);
+                EllaLinSoftware.TValue6Engine.CustomEventGroup eventGroup = newDoc.CashFlowSettings.CustomEventGroups.GetEventGroupByName(PredefinedCustomGroupNames.LoanAndPayments);
                 // There is no null check here, so the loan group must already exist in the
                 // document.
-                corg.Include = true;
+                eventGroup.Include = true;
 
                 // Set the label to be "New Fixed Rate Mortgage"
                 newDoc.CashFlowMatrix.Label = "New Fixed Rate Mortgage";

@@ -45,10 +45,10 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu.Guides
             if (newDoc != null)
             {
                 // Show Loans and Loan Payments in the first event group
-                EllaLinSoftware.TValue6Engine.CustomEventGroup corg = newDoc.CashFlowSettings.CustomEventGroups.GetEventGroupByName(PredefinedCustomGroupNames.LoanAndPayments);
-                // corg comes straight from the name lookup with no null check, so the document
+                EllaLinSoftware.TValue6Engine.CustomEventGroup eventGroup = newDoc.CashFlowSettings.CustomEventGroups.GetEventGroupByName(PredefinedCustomGroupNames.LoanAndPayments);
+                // eventGroup comes straight from the name lookup with no null check, so the document
                 // must already hold this group.
-                corg.Include = true;
+                eventGroup.Include = true;
 
                 // Set the label to be "New Commercial Loan"
                 newDoc.CashFlowMatrix.Label = "New Commercial Loan";
