@@ -58,7 +58,7 @@ namespace TValueApp.Desktop
                 {
                     // Only the first command-line argument is kept as the file to open; any
                     // further arguments are ignored.
-                    FilePathArg = e.Args[0].ToString();
+                    FilePathArg = e.Args[0];
                 }
 
                  //show reindeer splashscreen

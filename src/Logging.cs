@@ -215,7 +215,7 @@ namespace TValueApp.Desktop
             info += "    Environment.UserName = " + Environment.UserName + "\r\n";
             info += "    Environment.OSVersion = " + Environment.OSVersion.ToString () + "\r\n";
             info += "    Environment.OSVersion.Platform = " + Environment.OSVersion.Platform.ToString () + "\r\n";
-            info += "    Environment.OSVersion.ServicePack = " + Environment.OSVersion.ServicePack.ToString () + "\r\n";
+            info += "    Environment.OSVersion.ServicePack = " + Environment.OSVersion.ServicePack + "\r\n";
             info += "    Environment.OSVersion.Version = " + Environment.OSVersion.Version.ToString () + "\r\n";
             info += "    Environment.Version = " + Environment.Version + "\r\n";
             info += "    Environment.CommandLine = " + Environment.CommandLine + "\r\n";

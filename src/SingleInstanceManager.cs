@@ -47,7 +47,7 @@ namespace TValueApp.Desktop
 
                 if (eventArgs != null && eventArgs.CommandLine.Count > 1)
                 {
-                    app.FilePathArg = eventArgs.CommandLine[1].ToString();
+                    app.FilePathArg = eventArgs.CommandLine[1];
                 }
                 // Unlike the check above, this assumes eventArgs is not null.
                 app.IsTempFile = eventArgs.CommandLine.Contains("-temp");

@@ -901,8 +901,8 @@ namespace TValueApp.Desktop.ViewModels
 
                     if (fileName == xPath)
                     {
-                        ((Shell)win).Activate();
-                        ((Shell)win).viewmodel.IsHomeTabSelected = true;
+                        xWin.Activate();
+                        xWin.viewmodel.IsHomeTabSelected = true;
                         return;
                     }
                 }

@@ -65,7 +65,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon
             this.AprInfoVM = aprInfoVM;
             this.HelpDelegateCommand = new DelegateCommand<object>(new System.Action<object>(this.HelpHandler), new System.Func<object, bool>(this.CanGeneric));
 
-            this.HelpCommand = (ICommand) this.HelpDelegateCommand;
+            this.HelpCommand = this.HelpDelegateCommand;
         }
 
         /// <summary>

@@ -352,7 +352,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                     TVCustomGroupType.DepositWithdrawal, true, true);
             this.UpdateFilteredGroupList();
 
-            this.SelectedEventGroup = this.filteredList.Where(x => (int)x.ID == (int)newGroup.ID).First();
+            this.SelectedEventGroup = this.filteredList.Where(x => x.ID == newGroup.ID).First();
             this.AddLoanPaymentGroupDelegateCommand.RaiseCanExecuteChanged();
             this.AddDepositWithdrawalGroupDelegateCommand.RaiseCanExecuteChanged();
 
@@ -378,7 +378,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                 = ParentDocument.CashFlowSettings.AddNewCustomEventGroup(NewGroupName,
                     TVCustomGroupType.LoanPayment, true, true);
             this.UpdateFilteredGroupList();
-            this.SelectedEventGroup = this.filteredList.Where(x => (int)x.ID == (int)newGroup.ID).First();
+            this.SelectedEventGroup = this.filteredList.Where(x => x.ID == newGroup.ID).First();
             this.AddLoanPaymentGroupDelegateCommand.RaiseCanExecuteChanged();
             this.AddDepositWithdrawalGroupDelegateCommand.RaiseCanExecuteChanged();
             NewEventGroupAdded(this, EventArgs.Empty);
@@ -492,8 +492,8 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                                 CashFlowLinesObservableCollection cfLines = shellView.viewmodel.ParentDocument.CashFlowMatrix.CashFlowLines;
                                 if (cfLines.Count > 0)
                                 {
-                                    int groupID = (int)cfLines.First().CustomEvent.GroupID;
-                                    if (groupID == (int)selectedEventGroup.ID)
+                                    int groupID = cfLines.First().CustomEvent.GroupID;
+                                    if (groupID == selectedEventGroup.ID)
                                     {
                                         InUse = true;
                                     }
@@ -821,7 +821,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
             filteredList = this.ParentDocument.CashFlowSettings.CustomEventGroups.ToList<CustomEventGroup>();
 
             if (filteredList.Count > 0)
-                if ((int)filteredList.First().ID == 0)
+                if (filteredList.First().ID == 0)
                     filteredList.Remove(filteredList.First());
 
             selectedEventGroup = filteredList.FirstOrDefault();
@@ -836,7 +836,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
             filteredList = this.ParentDocument.CashFlowSettings.CustomEventGroups.ToList<CustomEventGroup>();
 
             if (filteredList.Count > 0)
-                if ((int)filteredList.First().ID == 0)
+                if (filteredList.First().ID == 0)
                     filteredList.Remove(filteredList.First());
 
             RaisePropertyChanged("CEG");

@@ -44,9 +44,9 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
             this.eventAggregator = (EventAggregator)eventAggregator;
             this.amortizationScheduleViewModel = (AmortizationScheduleVM)amortizationScheduleViewModel;
             SendDocAsAttachmentDelegateCommand = new DelegateCommand<object>(new Action<object>(SendDocAsAttachment), new Func<object, bool>(this.CanGeneric));
-            SendDocAsAttachmentCommand = (ICommand)this.SendDocAsAttachmentDelegateCommand;
+            SendDocAsAttachmentCommand = this.SendDocAsAttachmentDelegateCommand;
             SendPDFAsAttachmentDelegateCommand = new DelegateCommand<object>(new Action<object>(SendPDFAsAttachment), new Func<object, bool>(this.CanGeneric));
-            SendPDFAsAttachmentCommand = (ICommand)this.SendPDFAsAttachmentDelegateCommand;
+            SendPDFAsAttachmentCommand = this.SendPDFAsAttachmentDelegateCommand;
         }
 
         /// <summary>
