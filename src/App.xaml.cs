@@ -95,10 +95,9 @@ namespace TValueApp.Desktop
         {
             // get environment OS and version
             string osDetails = "";
-            var OSVersion = System.Environment.OSVersion;
 
             // Get operating system information.
-            var os = OSVersion;
+            var os = System.Environment.OSVersion;
             var version = os.Version;
 
             // Format operating system and version information.

@@ -114,8 +114,7 @@ namespace TValueApp.Desktop
 
         private string getErrorHelpTopic(int errorNumber)
         {
-            string helpTopic = "HID_APPERROR_" + errorNumber;
-            return helpTopic;
+            return "HID_APPERROR_" + errorNumber;
         }
     }
 }

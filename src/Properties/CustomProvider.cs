@@ -453,9 +453,8 @@ namespace TValueApp.Desktop.Properties
                 Logging.Log(msg);
 
                 FileSecurity fileSecurity = File.GetAccessControl(path);
-                Type typeIdentifier = typeof(SecurityIdentifier);
                 AuthorizationRuleCollection fileAuthRules =
-                    fileSecurity.GetAccessRules(true, true, typeIdentifier);
+                    fileSecurity.GetAccessRules(true, true, typeof(SecurityIdentifier));
                 int counter = 0;
                 foreach (FileSystemAccessRule rule_f in fileAuthRules)
                 {

@@ -271,8 +271,7 @@ namespace TValueApp.Desktop.ViewModels
 
         private bool CanClose(object arg)
         {
-            bool bCanClose = true;
-            return bCanClose;
+            return true;
         }
         #endregion Close Command
 
@@ -592,8 +591,7 @@ namespace TValueApp.Desktop.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    string msg = string.Format("ShellVM.cs, SaveFile", new object[0]);
-                    Logging.LogException(ex, msg);
+                    Logging.LogException(ex, "ShellVM.cs, SaveFile");
                     MessageBoxResult result = TVSMessageBox.Show(ex.Message, "Error",
                                           MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     success = false;
@@ -818,8 +816,7 @@ namespace TValueApp.Desktop.ViewModels
             }
             catch (Exception ex)
             {
-                string msg = string.Format("ShellVM.cs, InitDefaultCashFlow", new object[0]);
-                Logging.LogException(ex, msg);
+                Logging.LogException(ex, "ShellVM.cs, InitDefaultCashFlow");
                 ParentDocument.CashFlowSettings.DefaultCompoundPeriod = TVCompoundPeriod.Monthly;
                 ParentDocument.CashFlowSettings.SaveSettingsAsDefault(CashFlowSettingsSave.Tags);
                 ParentDocument.CashFlowMatrix.Compounding = ParentDocument.CashFlowSettings.DefaultCompoundPeriod;
@@ -908,8 +905,7 @@ namespace TValueApp.Desktop.ViewModels
                 }
                 catch (InvalidCastException ex)
                 {
-                    string msg = string.Format("ShellVM.cs, OpenFileBase", new object[0]);
-                    Logging.LogException(ex, msg);
+                    Logging.LogException(ex, "ShellVM.cs, OpenFileBase");
                 }
             }
 
@@ -1295,8 +1291,7 @@ namespace TValueApp.Desktop.ViewModels
             {
                 // The APR report is shown only when this tag exists with exactly this value. Any
                 // other value, or no tag, hides the report.
-                bool rtn = Workspace.TagExistsWithValue("APRInfo", "49398046");
-                return rtn;
+                return Workspace.TagExistsWithValue("APRInfo", "49398046");
             }
         }
 

@@ -14,12 +14,10 @@ namespace TValueApp.Desktop.Views
         /// </summary>
         public static ImageSource ToImageSource(this Icon icon)
         {
-            ImageSource imageSource =
-              Imaging.CreateBitmapSourceFromHIcon(
+            return Imaging.CreateBitmapSourceFromHIcon(
                 icon.Handle,
                 Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
-            return imageSource;
         }
     }
 }

@@ -335,8 +335,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
         private bool CanAddDepositWithdrawalGroup(object arg)
         {
 
-            bool result = this.filteredList.Count < EllaLinSoftware.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
-            return result;
+            return this.filteredList.Count < EllaLinSoftware.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
         }
 
         /// <summary>
@@ -363,8 +362,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 
         private bool CanAddLoanPaymentGroup(object arg)
         {
-            bool result = this.filteredList.Count < EllaLinSoftware.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
-            return result;
+            return this.filteredList.Count < EllaLinSoftware.TValue6Engine.Constants.Global.MAX_CUST_EVT_GROUPS;
         }
 
         /// <summary>
@@ -785,8 +783,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                 }
                 catch (System.Exception ex)
                 {
-                    string source = string.Format("OptionsVM.cs, SaveEvents");
-                    Logging.LogException(ex, source);
+                    Logging.LogException(ex, "OptionsVM.cs, SaveEvents");
 
                     string caption = "Error";
                     string msg = string.Format("Cannot set defaults: {0} Would you like to change the default compute method to normal?", ex.Message);
@@ -926,8 +923,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
                         }
                         catch (System.Exception ex)
                         {
-                            string source = string.Format("OptionsVM.cs, CFSettings_DefaultEvent");
-                            Logging.LogException(ex, source);
+                            Logging.LogException(ex, "OptionsVM.cs, CFSettings_DefaultEvent");
 
                             string msg = string.Format("Cannot set defaults: {0}", ex.Message);
                             MessageBoxResult result =

@@ -283,8 +283,7 @@ namespace TValueApp.Desktop.ViewModels.Ribbon.FileApplicationMenu
 
 				using (var waitCursor = new WaitCursor())
 				{
-					string t = string.Format("PrintPreviewVM.cs, GenerateReport, CashFlowLines.Count={0}", ParentDocument.CashFlowMatrix.CashFlowLines.Count);
-					Logging.Log(t);
+					Logging.Log(string.Format("PrintPreviewVM.cs, GenerateReport, CashFlowLines.Count={0}", ParentDocument.CashFlowMatrix.CashFlowLines.Count));
 
 					// With no cash flow lines no schedule is generated and the view is flagged
 					// empty instead.

@@ -199,13 +199,11 @@ namespace TValueApp.Desktop.Views.Ribbon.FileApplicationMenu
             // next field instead of committing the row.
             if (e.Key == Key.Return)
             {
-                Key tab = Key.Tab;
                 IInputElement focusedelement = Keyboard.FocusedElement;
-                RoutedEvent routedevent = Keyboard.KeyDownEvent;
 
                 // Raising the event on the focused element requires it to be a Visual for
                 // PresentationSource.FromVisual.
-                focusedelement.RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual((Visual)focusedelement),0, tab) { RoutedEvent = routedevent });
+                focusedelement.RaiseEvent(new KeyEventArgs(Keyboard.PrimaryDevice, PresentationSource.FromVisual((Visual)focusedelement),0, Key.Tab) { RoutedEvent = Keyboard.KeyDownEvent });
                 e.Handled = true;
             }
         }
