@@ -70,7 +70,7 @@ namespace TValueApp.Desktop.ViewModels
 
             if (System.IO.File.Exists(ParentDocument.FullPath))
             {
-                switch (TVSMessageBox.Show(String.Format("\"{0}\" already exists.  Do you want to replace it?", ParentDocument.FullPath), "Saving", System.Windows.MessageBoxButton.YesNoCancel))
+                switch (ShowReplacePrompt())
                 {
                     case MessageBoxResult.Cancel:
                     case MessageBoxResult.No:
@@ -102,9 +102,15 @@ namespace TValueApp.Desktop.ViewModels
             ParentDocument.Save(ParentDocument.FullPath);
         }
 
+        // SaveTV5 calls this, not the prompt, so that its own body names no WPF type.
         private bool IsReplaceConfirmed()
         {
-            return TVSMessageBox.Show(String.Format("\"{0}\" already exists.  Do you want to replace it?", ParentDocument.FullPath), "Saving", System.Windows.MessageBoxButton.YesNoCancel) == MessageBoxResult.Yes;
+            return ShowReplacePrompt() == MessageBoxResult.Yes;
+        }
+
+        private MessageBoxResult ShowReplacePrompt()
+        {
+            return TVSMessageBox.Show(String.Format("\"{0}\" already exists.  Do you want to replace it?", ParentDocument.FullPath), "Saving", System.Windows.MessageBoxButton.YesNoCancel);
         }
 
         public TValueDocument ParentDocument
